@@ -1,0 +1,19 @@
+using System.Drawing;
+
+namespace VALRADOR.Data.Waterfall.Forms
+{
+    public delegate void ViewRegionUpdatedEventHandler(object o, ViewRegionUpdatedEventArgs args);
+
+    /// <summary>
+    /// Carries the rectangle of the view that changed, so handlers can redraw only that area.
+    /// </summary>
+    public class ViewRegionUpdatedEventArgs
+    {
+        public ViewRegionUpdatedEventArgs(Rectangle region)
+        {
+            Region = region;
+        }
+
+        public Rectangle Region { get; private set; }
+    }
+}

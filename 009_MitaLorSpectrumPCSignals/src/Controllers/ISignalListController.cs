@@ -1,0 +1,22 @@
+namespace MitaLor.SpectrumPC.Signals.Controllers
+{
+	using VALRADOR.SpectrumPC.Infrastructure;
+	using VALRADOR.SpectrumPC.Infrastructure.Controllers;
+	using VALRADOR.SpectrumPC.Infrastructure.Events;
+	using VALRADOR.SpectrumPC.Infrastructure.ViewModels;
+	using VALRADOR.Data;
+	using Microsoft.Practices.Prism.Events;
+	using Microsoft.Practices.Prism.Regions;
+
+	/// <summary>
+	/// Coordinates View and ViewModel for signal lists
+	/// </summary>
+	public interface ISignalListController
+	{
+		/// <summary>
+		/// Opens and displays a signal list in a report viewer
+		/// </summary>
+		/// <param name="list">The list with signal entries to be displayed</param>
+        void OpenSignalList(SignalCollection list);
+	}
+}

@@ -1,0 +1,92 @@
+using System.IO;
+using System.Windows;
+using System.Windows.Input;
+using Microsoft.Practices.Prism.Events;
+using VALRADOR.Data;
+using MitaLor.SpectrumPC.Infrastructure.Events;
+using Microsoft.Practices.Unity;
+using Microsoft.Practices.Prism.Commands;
+
+namespace MitaLor.SpectrumPC.Sites.Services
+{
+    /// <summary>
+    /// Holds at most one open site; commands are gated by HasSite so create and open are only
+    /// enabled when no site is loaded.
+    /// </summary>
+    public class SiteProject : ISiteProject
+    {
+        IEventAggregator eventAggregator;
+
+        public Site           CurrentSite                     { get; private set; }
+        public bool           HasSite                         { get { return CurrentSite != null; } }
+        public ICommand       CreateSiteCommand               { get; private set; }
+        public ICommand       OpenSiteCommand                 { get; private set; }
+        public ICommand       CloseSiteCommand                { get; private set; }
+        public ICommand       SaveSiteCommand                 { get; private set; }
+        public SiteProject(IUnityContainer container, IEventAggregator eventAggregator)
+        {
+            CurrentSite     = null;
+            this.eventAggregator = eventAggregator;
+
+            // Create and Open take the name or file path as the command parameter.
+            CreateSiteCommand   = new DelegateCommand<string>(Create, CanCreate );
+            OpenSiteCommand     = new DelegateCommand<string>(Open, CanOpen );
+            CloseSiteCommand    = new DelegateCommand(Close, CanClose);
+            SaveSiteCommand     = new DelegateCommand(Save, CanSave);
+        }
+        public void Create(string projectName)
+        {
+            CurrentSite = new Site(projectName);
+            ((DelegateCommand)CloseSiteCommand).RaiseCanExecuteChanged();
+            // Subscribers receive the new site after CurrentSite is set, so reading HasSite from a
+            // handler gives true.
+            eventAggregator.GetEvent<SiteLoadedEvent>().Publish(CurrentSite);
+        }
+        public void Open(string filename)
+        {
+            // Checked before constructing the site so a missing file raises FileNotFoundException
+            // and the current site stays unchanged.
+            if (!File.Exists(filename))
+                throw new FileNotFoundException();
+            try
+            {
+                CurrentSite = new Site(filename);
+            }
+            catch { throw; }
+            ((DelegateCommand)CloseSiteCommand).RaiseCanExecuteChanged();
+            eventAggregator.GetEvent<SiteLoadedEvent>().Publish(CurrentSite);
+        }
+        public void Close()
+        {
+            // The closing site is captured first so SiteClosedEvent still carries it after
+            // CurrentSite is cleared; if no site was open, the event carries null.
+            Site closing_site = CurrentSite;
+            CurrentSite = null;
+            ((DelegateCommand)CloseSiteCommand).RaiseCanExecuteChanged();
+            eventAggregator.GetEvent<SiteClosedEvent>().Publish(closing_site);
+        }
+        public void Save()
+        {
+        }
+
+        private bool CanCreate(string filepath)
+        {
+            return !HasSite;
+        }
+        private bool CanOpen(string s)
+        {
+            // Requires an existing file as well as no loaded site, so a null or empty parameter
+            // keeps Open disabled.
+            return !HasSite && File.Exists(s);
+        }
+        private bool CanClose()
+        {
+            return HasSite;
+        }
+        private bool CanSave()
+        {
+            return HasSite;
+        }
+
+    }
+}

@@ -1,0 +1,36 @@
+using Microsoft.Practices.Unity;
+using System.Windows;
+using System.Windows.Controls;
+using MitaLor.SpectrumPC.Sites;
+using MitaLor.SpectrumPC.Sites.ViewModels;
+using MitaLor.SpectrumPC.Sites.Interfaces;
+
+namespace MitaLor.SpectrumPC.Sites.Views
+{
+    /// <summary>
+    /// Interaction logic for NewProjectView.xaml
+    /// </summary>
+    public partial class NewProjectView : Window 
+    {
+
+        /// <summary>
+        /// Unity sets this after the constructor, so bindings resolve only once the DataContext is
+        /// assigned.
+        /// </summary>
+        [Dependency]
+        public NewProjectViewModel ViewModel
+        {
+            set { this.DataContext = value; }
+            // Returns null if the DataContext holds another type.
+            get { return this.DataContext as NewProjectViewModel; }
+        }
+
+        
+
+        
+        public NewProjectView()
+        {
+            InitializeComponent();   
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace MitaLor.SpectrumPC.Sites.Views
+{
+    /// <summary>
+    /// Holds no state; it has a public parameterless constructor.
+    /// </summary>
+    public class SiteExplorerViewModel
+    {
+        public SiteExplorerViewModel()
+        {
+        }
+    }
+}
