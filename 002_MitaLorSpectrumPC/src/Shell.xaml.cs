@@ -11,7 +11,7 @@ using ActiproSoftware.Windows.Themes;
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.ComponentModel.Composition;
 
 namespace MitaLor.SpectrumPC
@@ -105,7 +105,7 @@ namespace MitaLor.SpectrumPC
 		private HitTestResultBehavior HitTestCallback(HitTestResult result)
 		{
 			DependencyObject visualHit = result.VisualHit;
-			Menu parent = GetVisualParent<Menu>(visualHit);
+			System.Windows.Controls.Menu parent = GetVisualParent<System.Windows.Controls.Menu>(visualHit);
 			if (parent != null && parent.IsMainMenu)
 			{
 				_mainMenuOrToolBarClicked = true;

@@ -4,8 +4,8 @@ using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.UnityExtensions;
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
+using CommonServiceLocator;
+using Unity;
 
 namespace MitaLor.SpectrumPC
 {
@@ -62,6 +62,7 @@ namespace MitaLor.SpectrumPC
             catalog.AddModule(typeof(MitaLor.SpectrumPC.SpecAn.SpecAnModule));
             catalog.AddModule(typeof(MitaLor.SpectrumPC.Signals.SignalsModule));
             catalog.AddModule(typeof(MitaLor.SpectrumPC.Waterfall.WaterfallModule));
+            catalog.AddModule(typeof(MitaLor.SpectrumPC.Sites.SiteModule));
 
 		}
 		protected override void ConfigureContainer()

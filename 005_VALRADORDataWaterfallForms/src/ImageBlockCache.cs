@@ -100,7 +100,9 @@ namespace VALRADOR.Data.Waterfall.Forms
 
 			//draw the image to the image buffer
 			using (var g = Graphics.FromImage(b)) {
-				// Drawing copies the pixels, so the caller may reuse image afterwards.
+				// Drawing copies the pixels, so the caller may reuse image afterwards. SourceCopy
+				// replaces the old block's pixels instead of blending over them.
+				g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
 				g.DrawImage(image, 0, 0);
 			}
 

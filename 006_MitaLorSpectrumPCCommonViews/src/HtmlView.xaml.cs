@@ -9,7 +9,7 @@ namespace MitaLor.SpectrumPC.Common.Views
         /// Unity injects this after the constructor runs, so XAML bindings have no source until
         /// this setter sets DataContext.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public HtmlViewModel ViewModel
         {
             get

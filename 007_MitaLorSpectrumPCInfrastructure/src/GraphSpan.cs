@@ -241,7 +241,7 @@ namespace MitaLor.SpectrumPC.Infrastructure
             {
                 return;
             }
-            if (this.width < 0)
+            if (width < 0)
             {
                 throw new ArgumentException("Width must be greater than or equal to zero");
             }

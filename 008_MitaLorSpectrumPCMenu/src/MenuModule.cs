@@ -3,7 +3,8 @@ using System.Windows;
 
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 
 using VALRADOR.Windows.MVVM;
 using MitaLor.SpectrumPC.Infrastructure.Interfaces;
@@ -33,13 +34,14 @@ namespace MitaLor.SpectrumPC.Menu
 
 			// Singleton lifetimes, so every resolve of these interfaces returns the same shared
 			// menu object.
-			container.RegisterType<IMenuService, MainMenuService>(new ContainerControlledLifetimeManager());
+			container.RegisterType<MainMenuService>(new ContainerControlledLifetimeManager());
+			container.RegisterType<IMenuService, MainMenuService>();
 
 			container.RegisterType<IFileMenu, FileMenu>(new ContainerControlledLifetimeManager());
 			container.RegisterType<IWindowMenu, WindowMenu>(new ContainerControlledLifetimeManager());
 
-			// Resolved by concrete type, which need not be the singleton registered under
-			// IMenuService.
+			// Resolved by concrete type: the singleton lifetime is registered on MainMenuService
+			// itself, so this is the same object that IMenuService gives.
 			var mainService = container.Resolve<MainMenuService>();
 
 			var fileMenuNodes = (MenuItemNode)Application.Current.Resources["FileMenu"];

@@ -1,16 +1,11 @@
 namespace MitaLor.SpectrumPC.Signals
 {
-	using Telerik.Reporting.Processing;
 	using VALRADOR.Data;
-	using VALRADOR.SpectrumPC.Infrastructure;
-	using VALRADOR.SpectrumPC.Infrastructure.Constants;
-	using VALRADOR.SpectrumPC.Infrastructure.ViewModels;
-	using Microsoft.Practices.ServiceLocation;
-	using VALRADOR.SpectrumPC.Infrastructure.Events;
 	using System.Windows;
 	using MitaLor.SpectrumPC.Signals.Controllers;
 	using Microsoft.Practices.Prism.Modularity;
-	using Microsoft.Practices.Unity;
+	using Unity;
+	using Unity.Lifetime;
 
 	/// <summary>
 	/// Provides the module features

@@ -1,5 +1,6 @@
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using MitaLor.SpectrumPC.Sites.Controllers;
 using MitaLor.SpectrumPC.Sites.Services;
 using Microsoft.Practices.Prism.Modularity;

@@ -1,7 +1,8 @@
 using System;
 using System.Windows;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using MitaLor.SpectrumPC.Infrastructure.Interfaces;
 using MitaLor.SpectrumPC.SpecAn.Controllers;
 using MitaLor.SpectrumPC.SpecAn.Graph;

@@ -563,6 +563,7 @@ namespace VALRADOR.Windows.DirectX {
             renderLoopRunning = true;
             renderThread = new Thread(new ThreadStart(runDirect3DRenderLoop));
             renderThread.Name = this.Name + " - Direct3D9 Render Thread";
+            renderThread.IsBackground = true;
             renderThread.Start();
         }
 

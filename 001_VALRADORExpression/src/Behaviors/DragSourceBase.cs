@@ -17,7 +17,7 @@ namespace VALRADOR.Expression.Behaviors
         /// Value defaults to null.
         /// </summary>
         public static readonly DependencyProperty ValueProperty =
-            DependencyProperty.Register("Value", typeof(Object), typeof(DragSourceBehavior), new UIPropertyMetadata(null));
+            DependencyProperty.Register("Value", typeof(Object), typeof(DragSourceBase), new UIPropertyMetadata(null));
 
         #endregion
 

@@ -26,7 +26,7 @@ namespace VALRADOR.Data.IO
     /// <summary>
     /// Returns null when no registered extension matches, including files without an extension.
     /// </summary>
-    public static ITraceReader GetReader(string file)
+    public static ITraceReader GetReader(this string file)
     {
       ITraceReader reader = null;
       string fileExtension = Path.GetExtension(file);

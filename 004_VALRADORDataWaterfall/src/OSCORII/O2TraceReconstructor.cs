@@ -41,10 +41,10 @@ namespace VALRADOR.Data.Waterfall.OSCORII {
 				startIdx = selectedIdx;
 			}
 			
-			// Last recorded column is selectedIdx + Width - 1, so stopIdx never exceeds the
-			// recorded width.
-			if (stopIdx > (selectedIdx + waterfall.Width - 1)) {
-				stopIdx = selectedIdx + waterfall.Width - 1;
+			// stopIdx is exclusive and the last recorded column is selectedIdx + Width - 1, so
+			// stopIdx never exceeds selectedIdx + Width.
+			if (stopIdx > (selectedIdx + waterfall.Width)) {
+				stopIdx = selectedIdx + waterfall.Width;
 			}
 			
 			startIdx -= selectedIdx;

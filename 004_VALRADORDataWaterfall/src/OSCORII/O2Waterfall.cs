@@ -140,8 +140,9 @@ namespace VALRADOR.Data.Waterfall.OSCORII
       dbResolution = reader.ReadSingle();
       totalTraces = reader.ReadInt32();
       // As with data files, only the stored file name is kept and it is resolved beside the .wfl
-      // file.
-      peakFile = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileName(reader.ReadString()));
+      // file. An empty peak file name means the recording has no peak trace: peakFile stays null.
+      string peakName = Path.GetFileName(reader.ReadString());
+      peakFile = peakName.Length == 0 ? null : Path.Combine(Path.GetDirectoryName(filename), peakName);
       timestampFile = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileName(reader.ReadString()));
       if (appVersion.Revision >= 764) { reader.ReadString(); }
       numDataFiles = reader.ReadInt32();

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Controls;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using MitaLor.SpectrumPC.Infrastructure.Interfaces;
 using VALRADOR.Expression.Behaviors;
 using Microsoft.Practices.Prism.Commands;

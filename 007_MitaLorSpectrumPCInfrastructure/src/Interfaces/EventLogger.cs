@@ -81,10 +81,12 @@ namespace MitaLor.SpectrumPC.Infrastructure.Interfaces
 
         public static void StopLogger()
         {
-            // Throws NullReferenceException if StartLogger has not succeeded or the logger is
-            // already stopped.
-            logger.Dispose();
-            logger = null;
+            // Does nothing if StartLogger has not succeeded or the logger is already stopped.
+            if (logger != null)
+            {
+                logger.Dispose();
+                logger = null;
+            }
         }
 
         public static void LogMessage(string msg, int level)

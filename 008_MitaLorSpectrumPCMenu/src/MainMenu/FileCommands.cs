@@ -7,7 +7,7 @@ using System.Windows;
 
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using VALRADOR.Windows.MVVM;
 
@@ -50,9 +50,9 @@ namespace MitaLor.SpectrumPC.Menu.MainMenu
 		private static void QuickStart ()
 		{
 			string basePath = Path.GetDirectoryName (Assembly.GetExecutingAssembly ().Location);
-			// Concatenation puts the separator in the string, so Combine receives a single
-			// argument; the guide is opened through the same event as any user file.
-			string quickStartPath = Path.GetFullPath (Path.Combine (basePath + "\\help\\quickstart guide.html"));
+			// The guide ships in the help folder beside the program; it is opened through the same
+			// event as any user file.
+			string quickStartPath = Path.GetFullPath (Path.Combine (basePath, "help", "quickstart guide.html"));
 
 			var ea = ServiceLocator.Current.GetService (typeof (IEventAggregator)) as IEventAggregator;
 			ea.GetEvent<FileOpenEvent> ().Publish (new FileOpenEventArgs ( new string[] { quickStartPath } ));

@@ -66,7 +66,9 @@ namespace MitaLor.SpectrumPC.Menu.MainMenu
 			var w = activeWindow as DockingViewBase;
 			if (w == null)
 				return false;
-			return w.DockingWindow.CanClose.Value;
+			// A view not yet in a docking window cannot close; a null CanClose leaves it to the dock
+			// site, which allows it.
+			return w.DockingWindow != null && w.DockingWindow.CanClose != false;
 		}
 
 		/// <summary>

@@ -1,9 +1,5 @@
 namespace MitaLor.SpectrumPC.Signals.Controllers
 {
-	using VALRADOR.SpectrumPC.Infrastructure;
-	using VALRADOR.SpectrumPC.Infrastructure.Controllers;
-	using VALRADOR.SpectrumPC.Infrastructure.Events;
-	using VALRADOR.SpectrumPC.Infrastructure.ViewModels;
 	using VALRADOR.Data;
 	using Microsoft.Practices.Prism.Events;
 	using Microsoft.Practices.Prism.Regions;

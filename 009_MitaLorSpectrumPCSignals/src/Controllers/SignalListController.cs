@@ -1,9 +1,8 @@
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using MitaLor.SpectrumPC.Infrastructure.Events;
 using MitaLor.SpectrumPC.Infrastructure.Interfaces;
-using MitaLor.SpectrumPC.Infrastructure.Message;
 using MitaLor.SpectrumPC.Signals.Views;
 using VALRADOR.Data;
 using VALRADOR.Data.IO;
@@ -40,6 +39,7 @@ namespace MitaLor.SpectrumPC.Signals.Controllers
             {
                 var filter = new FileExtensionFilter("OSCOR Signals", CsvExtension);
                 fileMenu.RegisterFileExtension(filter);
+                fileMenu.RegisterFileExtension(new FileExtensionFilter("Signals", SignalsModule.SignalFileExtension));
             }
         }
 

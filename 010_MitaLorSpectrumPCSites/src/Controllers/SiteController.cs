@@ -4,13 +4,12 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
+using CommonServiceLocator;
+using Unity;
 using VALRADOR.Data;
 using MitaLor.SpectrumPC.Infrastructure.Events;
 using VALRADOR.Windows.MVVM;
 using MitaLor.SpectrumPC.Sites.Services;
-using MitaLor.SpectrumPC.Sites.ViewModels;
 using MitaLor.SpectrumPC.Sites.Views;
 
 namespace MitaLor.SpectrumPC.Sites.Controllers
@@ -81,8 +80,9 @@ namespace MitaLor.SpectrumPC.Sites.Controllers
                 ShowSiteExplorerCommand = new DelegateCommand(() => explorer.DockingWindow.Activate(), () => siteProject.HasSite);
                 ShowLocationsCommand = new DelegateCommand(() => locations.DockingWindow.Activate(), () => siteProject.HasSite);
                 ShowSweepsCommand = new DelegateCommand(() => sweeps.DockingWindow.Activate(), () => siteProject.HasSite);
-                NewProjectCommand = new DelegateCommand(NewProject);
-                OpenProjectCommand = new DelegateCommand(OpenProject);
+                // New and Open are enabled only while no site is loaded, as the project service allows.
+                NewProjectCommand = new DelegateCommand(NewProject, () => !siteProject.HasSite);
+                OpenProjectCommand = new DelegateCommand(OpenProject, () => !siteProject.HasSite);
                 // Close availability is delegated to siteProject's close command and is re-queried
                 // through CommandEnableChange on every load and close.
                 CloseProjectCommand = new DelegateCommand(CloseProject, CanCloseProject);
@@ -134,6 +134,7 @@ namespace MitaLor.SpectrumPC.Sites.Controllers
             // The same three view instances are created once and added again on every load.
             // RemoveViews must take out exactly these instances so the next load can add them
             // back.
+            explorer.DataContext = siteProject.CurrentSite;
             region.Add(explorer);
             region.Add(locations);
             region.Add(sweeps);
@@ -155,11 +156,16 @@ namespace MitaLor.SpectrumPC.Sites.Controllers
 
         /// <summary>
         /// WPF re-queries CanExecute only when this is raised. Each load or close therefore
-        /// refreshes whether Close Site is enabled.
+        /// refreshes whether the site menu items are enabled.
         /// </summary>
         private void CommandEnableChange()
         {
             ((DelegateCommand)CloseProjectCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)NewProjectCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)OpenProjectCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)ShowSiteExplorerCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)ShowLocationsCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)ShowSweepsCommand).RaiseCanExecuteChanged();
         }
 
         #endregion Menu
@@ -171,6 +177,8 @@ namespace MitaLor.SpectrumPC.Sites.Controllers
         {
             //we want to create a default path and description for the user to modify
             string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\SpectrumPC";
+            // The dialog accepts only an existing location, so the default one is made here.
+            System.IO.Directory.CreateDirectory(path);
 
             //defaultName
             int num = 0;
@@ -188,14 +196,33 @@ namespace MitaLor.SpectrumPC.Sites.Controllers
             //if cancel dont create the site
             if (result.GetValueOrDefault())
             {
-                //create site
-                siteProject.CreateSiteCommand.Execute(newProject.ViewModel.ProjectName);
+                //create site in its own folder under the chosen location
+                try
+                {
+                    siteProject.CreateSiteCommand.Execute(System.IO.Path.Combine(newProject.ViewModel.LocationPath, newProject.ViewModel.ProjectName));
+                }
+                catch (Exception ex)
+                {
+                    dialogService.ShowException(ex.Message, DialogImage.Warning);
+                }
             }
         }
 
         private void OpenProject()
         {
-            dialogService.OpenFileDialog("*.site");
+            string file = dialogService.OpenFileDialog("Site Projects|*" + Site.Extension);
+            // A cancelled dialog returns no file and nothing is opened.
+            if (!string.IsNullOrEmpty(file))
+            {
+                try
+                {
+                    siteProject.OpenSiteCommand.Execute(file);
+                }
+                catch (Exception ex)
+                {
+                    dialogService.ShowException(ex.Message, DialogImage.Warning);
+                }
+            }
         }
 
         private bool CanCloseProject()

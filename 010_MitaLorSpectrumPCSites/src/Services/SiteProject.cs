@@ -4,7 +4,7 @@ using System.Windows.Input;
 using Microsoft.Practices.Prism.Events;
 using VALRADOR.Data;
 using MitaLor.SpectrumPC.Infrastructure.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Prism.Commands;
 
 namespace MitaLor.SpectrumPC.Sites.Services
@@ -28,15 +28,16 @@ namespace MitaLor.SpectrumPC.Sites.Services
             CurrentSite     = null;
             this.eventAggregator = eventAggregator;
 
-            // Create and Open take the name or file path as the command parameter.
+            // Create takes the new site's folder (location and name), Open the .site file path,
+            // as the command parameter.
             CreateSiteCommand   = new DelegateCommand<string>(Create, CanCreate );
             OpenSiteCommand     = new DelegateCommand<string>(Open, CanOpen );
             CloseSiteCommand    = new DelegateCommand(Close, CanClose);
             SaveSiteCommand     = new DelegateCommand(Save, CanSave);
         }
-        public void Create(string projectName)
+        public void Create(string projectFolder)
         {
-            CurrentSite = new Site(projectName);
+            CurrentSite = Site.Create(projectFolder);
             ((DelegateCommand)CloseSiteCommand).RaiseCanExecuteChanged();
             // Subscribers receive the new site after CurrentSite is set, so reading HasSite from a
             // handler gives true.
@@ -67,6 +68,7 @@ namespace MitaLor.SpectrumPC.Sites.Services
         }
         public void Save()
         {
+            CurrentSite.Save();
         }
 
         private bool CanCreate(string filepath)

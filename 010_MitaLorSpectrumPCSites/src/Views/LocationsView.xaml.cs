@@ -26,7 +26,7 @@ namespace MitaLor.SpectrumPC.Sites.Views
         /// Unity injects the view model through this setter during resolve; it only becomes the
         /// DataContext, so bindings see it and IsActive can forward to it.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public LocationsViewModel ViewModel
         {
             set { this.DataContext = value; }
@@ -106,11 +106,11 @@ namespace MitaLor.SpectrumPC.Sites.Views
                 {
                     viewModel.IsActive = value;
                 }
+                IsActiveChanged(this, System.EventArgs.Empty);
             }
         }
         /// <summary>
-        /// Initialized with an empty handler so it can be raised without a null check; this setter
-        /// does not raise it.
+        /// Initialized with an empty handler so it can be raised without a null check.
         /// </summary>
         public event System.EventHandler IsActiveChanged = (o, p) => { };
     }

@@ -1,9 +1,7 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows;
 using System.Windows.Controls;
 using MitaLor.SpectrumPC.Sites;
-using MitaLor.SpectrumPC.Sites.ViewModels;
-using MitaLor.SpectrumPC.Sites.Interfaces;
 
 namespace MitaLor.SpectrumPC.Sites.Views
 {
@@ -31,6 +29,17 @@ namespace MitaLor.SpectrumPC.Sites.Views
         public NewProjectView()
         {
             InitializeComponent();   
+        }
+
+        /// <summary>
+        /// OK closes the dialog with a true result only when the name and location are valid.
+        /// </summary>
+        private void OnOk(object sender, RoutedEventArgs e)
+        {
+            if (string.IsNullOrEmpty(ViewModel.Error))
+            {
+                DialogResult = true;
+            }
         }
     }
 }

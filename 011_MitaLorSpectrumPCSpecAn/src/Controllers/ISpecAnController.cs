@@ -1,5 +1,5 @@
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using MitaLor.SpectrumPC.Infrastructure.Events;
 using MitaLor.SpectrumPC.Infrastructure.Interfaces;
 using MitaLor.SpectrumPC.Infrastructure.Views;

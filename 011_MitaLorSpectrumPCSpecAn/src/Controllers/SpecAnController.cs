@@ -4,13 +4,12 @@ using System.IO;
 using System.Linq;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using VALRADOR.Windows.MVVM;
 using MitaLor.SpectrumPC.Infrastructure.Events;
 using MitaLor.SpectrumPC.SpecAn.Graph;
 using MitaLor.SpectrumPC.Infrastructure.Interfaces;
 using VALRADOR.Data.IO;
-using MitaLor.SpectrumPC.Infrastructure.Helpers;
 
 namespace MitaLor.SpectrumPC.SpecAn.Controllers
 {

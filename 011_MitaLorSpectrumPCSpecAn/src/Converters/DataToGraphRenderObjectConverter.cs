@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Data;
 using System.Windows.Markup;
-using VALRADOR.Wpf;
 
 namespace MitaLor.SpectrumPC.SpecAn.Converters
 {

@@ -14,7 +14,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using ActiproSoftware.Windows.Themes;
 using Microsoft.Practices.Prism.ViewModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using VALRADOR.Windows.DirectX;
 using VALRADOR.Windows.DirectX.Graph;
 using Color = System.Drawing.Color;
@@ -48,6 +48,11 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
         private ColorMode colorScheme;
         private Infrastructure.Interfaces.ITraceViewModel selectedTrace = null;
         private bool disposed = false;
+        private Infrastructure.GraphSpan graphSpan;
+        /// <summary>
+        /// Set while one span is copied to the other, so the copy does not come back.
+        /// </summary>
+        private bool syncingSpan = false;
 
         #endregion // Private Fields
 
@@ -120,6 +125,36 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
                     }
 
                     UpdateCursorFunction();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The view model's span in Hz, which its zoom, fit and step commands change. It is kept
+        /// equal to the graph's XSpan, which is in graph units.
+        /// </summary>
+        private Infrastructure.GraphSpan GraphSpan
+        {
+            get { return graphSpan; }
+            set
+            {
+                if (graphSpan != value)
+                {
+                    if (graphSpan != null)
+                    {
+                        graphSpan.SpanChanged -= OnGraphSpanChanged;
+                        graphSpan.LimitsChanged -= OnGraphSpanChanged;
+                    }
+
+                    graphSpan = value;
+
+                    if (graphSpan != null)
+                    {
+                        graphSpan.SpanChanged += OnGraphSpanChanged;
+                        // SetLimits may move the span and raises only LimitsChanged.
+                        graphSpan.LimitsChanged += OnGraphSpanChanged;
+                        OnGraphSpanChanged(graphSpan, EventArgs.Empty);
+                    }
                 }
             }
         }
@@ -202,6 +237,10 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
                     oldVM.PropertyChanged -= OnViewModelPropertyChanged;
                 }
 
+                // The plots follow the new view model's traces, and its span drives the graph.
+                graphManager.Traces = newVM != null ? newVM.Traces : null;
+                GraphSpan = newVM != null ? newVM.GraphSpan : null;
+
                 if (newVM != null)
                 {
                     newVM.PropertyChanged += OnViewModelPropertyChanged;
@@ -233,6 +272,14 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
             {
                 AllowDragZoom = ViewModel.UserZoomable;
                 AllowWheelZoom = ViewModel.UserZoomable;
+            }
+            else if (e.PropertyName == "Traces")
+            {
+                graphManager.Traces = ViewModel.Traces;
+            }
+            else if (e.PropertyName == "GraphSpan")
+            {
+                GraphSpan = ViewModel.GraphSpan;
             }
         }
         #endregion // Protected Members
@@ -277,6 +324,7 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
             // This is the resource declared in the XAML, so the lookup must come after
             // InitializeComponent.
             graphManager = (GraphTraceManager)FindResource("traceManager");
+            graphManager.Graph = dxSurface;
         }
 
         ~TraceGraphView()
@@ -357,6 +405,41 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
         {
             // Visible width in Hz. The full 1968128-unit range reads 24.025 GHz.
             spanIndicator.Span = dxSurface.XSpan.Width * GraphResolution;
+
+            // Zoom and pan on the graph itself are read back into the view model's span, whose
+            // limits may pull the graph back.
+            if (!syncingSpan && graphSpan != null)
+            {
+                syncingSpan = true;
+                try
+                {
+                    graphSpan.SetCenterWidth(dxSurface.XSpan.Center * GraphResolution, dxSurface.XSpan.Width * GraphResolution);
+                    dxSurface.XSpan.SetSpan(graphSpan.Center / GraphResolution, graphSpan.Width / GraphResolution);
+                }
+                finally
+                {
+                    syncingSpan = false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Applies the view model's span, in Hz, to the graph's XSpan, in graph units.
+        /// </summary>
+        private void OnGraphSpanChanged(object sender, EventArgs args)
+        {
+            if (!syncingSpan)
+            {
+                syncingSpan = true;
+                try
+                {
+                    dxSurface.XSpan.SetSpan(graphSpan.Center / GraphResolution, graphSpan.Width / GraphResolution);
+                }
+                finally
+                {
+                    syncingSpan = false;
+                }
+            }
         }
 
         private void dxSurface_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)

@@ -107,6 +107,7 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
                     if (GraphSpan != null)
                     {
                         GraphSpan.SpanChanged -= OnSpanChanged;
+                        GraphSpan.LimitsChanged -= OnSpanChanged;
                     }
 
                     graphSpan = value;
@@ -114,6 +115,8 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
                     if (GraphSpan != null)
                     {
                         GraphSpan.SpanChanged += OnSpanChanged;
+                        // SetLimits may move the span too, but raises only LimitsChanged.
+                        GraphSpan.LimitsChanged += OnSpanChanged;
                     }
 
                     RaisePropertyChanged(() => GraphSpan);
@@ -124,7 +127,11 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
         public bool UserZoomable
         {
             get { return userZoomable; }
-            set { userZoomable = value; }
+            set
+            {
+                userZoomable = value;
+                RaisePropertyChanged(() => UserZoomable);
+            }
         }
 
         public bool AutoLimits { get; set; }
@@ -270,9 +277,10 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
                 var min = traces.Min(x => x.MinFrequency);
                 var max = traces.Max(x => x.MaxFrequency);
 
-                // The limits become the union of all trace ranges and keep the current MinWidth.
+                // The limits become the union of all trace ranges and keep the current MinWidth,
+                // narrowed to that range when the traces span less (SetLimits refuses a wider one).
                 // If no trace has data, the limits stay as they were.
-                GraphSpan.SetLimits(min, max, GraphSpan.MinWidth, double.PositiveInfinity);
+                GraphSpan.SetLimits(min, max, Math.Min(GraphSpan.MinWidth, max - min), double.PositiveInfinity);
             }
 
             // This runs even when no trace has data: a cursor outside the limits jumps to their

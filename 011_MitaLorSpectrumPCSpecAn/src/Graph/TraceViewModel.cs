@@ -4,7 +4,7 @@ using VALRADOR.Data;
 using MitaLor.SpectrumPC.Infrastructure.Interfaces;
 using MitaLor.SpectrumPC.Infrastructure.Views;
 using VALRADOR.Windows.MVVM;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Windows.Media;
 
 namespace MitaLor.SpectrumPC.SpecAn.Graph

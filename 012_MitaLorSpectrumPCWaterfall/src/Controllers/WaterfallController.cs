@@ -9,14 +9,11 @@ using MitaLor.SpectrumPC.Waterfall.ViewModels;
 using MitaLor.SpectrumPC.Waterfall.Views;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using MitaLor.SpectrumPC.Infrastructure.Interfaces;
 
 namespace MitaLor.SpectrumPC.Waterfall.Controllers
 {
-    public class IWaterfallController
-    {}
-
     public class WaterfallController : IWaterfallController
     {
         private IUnityContainer container;

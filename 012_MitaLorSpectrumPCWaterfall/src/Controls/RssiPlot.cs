@@ -175,12 +175,13 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
 
         #region IPlot Methods
         /// <summary>
-        /// The device is only stored here; the buffer is created on the first ComputePoints that
-        /// has lines to draw.
+        /// The device is only stored here; the buffer is created on the next ComputePoints that
+        /// has lines to draw, which this asks for.
         /// </summary>
         public void AllocateD3DBuffer(Device device)
         {
             this.device = device;
+            ComputePointsNeeded = true;
         }
 
         public void DestroyD3DBuffer(Device device)
@@ -204,7 +205,7 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
 
             // Fewer than two samples in range means no line segment can be drawn, so the plot
             // reports zero lines instead of touching the buffer.
-            if (firstSample == trace.Samples.Length || lastSample == 0 || lastSample == firstSample)
+            if (firstSample == trace.Samples.Length || lastSample == 0 || lastSample <= firstSample)
             {
                 NumLines = 0;
                 return;
@@ -248,7 +249,7 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
                 firstSample = ~firstSample;
             // Unlike in ComputePoints the stop index is not reduced by one, and the loop excludes
             // it, so a sample lying exactly on xStop is not counted. If no sample is in range the
-            // result stays negative infinity.
+            // result is NaN, as between two samples without neighbours.
             if (lastSample < 0)
                 lastSample = ~lastSample;
 
@@ -258,7 +259,7 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
                 if (trace.Samples[sample].dB > peak)
                     peak = trace.Samples[sample].dB;
             }
-            return peak;
+            return Double.IsNegativeInfinity(peak) ? double.NaN : peak;
         }
 
         #endregion

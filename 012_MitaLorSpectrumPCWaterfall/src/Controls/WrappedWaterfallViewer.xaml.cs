@@ -30,11 +30,18 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
         public WrappedWaterfallViewer()
         {
             InitializeComponent();
+            // The viewer starts with its cursor on trace 0; this matches the default of -1, no
+            // trace.
+            WaterfallViewer.SelectedTraceIndex = -1;
             // No timer in design mode; selection changes in the designer would then fail at
             // timer.IsEnabled.
             if (!DesignerProperties.GetIsInDesignMode(this))
+            {
                 timer = new DispatcherTimer(TimeSpan.FromMilliseconds(250), DispatcherPriority.Normal,
                     (o, e) => SetFrequencySelection(), Dispatcher);
+                // This constructor starts the timer; it runs only after a selection change.
+                timer.Stop();
+            }
         }
 
         #region Dependency Propeties

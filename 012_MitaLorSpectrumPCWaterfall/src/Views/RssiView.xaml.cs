@@ -42,13 +42,13 @@ namespace MitaLor.SpectrumPC.Waterfall.Views
                     return string.Empty;
                 }
 
-                return axisConverter.GetDateTime(d).ToString("g");
+                return axisConverter.GetDateTime(d).ToString("G");
             };
 
             dxSurface.LeftVerticalAxisFormat = (d) =>
             {
                 // Blank until a trace is loaded, so an empty graph shows no dBm scale.
-                return axisConverter != null ? d.ToString("#.0 dBm") : string.Empty;
+                return axisConverter != null ? d.ToString("0.0 dBm") : string.Empty;
             };
 
             dxSurface.MouseDown += new MouseEventHandler(dxSurface_MouseDown_CursorPlacement);
@@ -119,6 +119,12 @@ namespace MitaLor.SpectrumPC.Waterfall.Views
                 if (newData != null)
                 {
                     newData.PropertyChanged += OnViewModelPropertyChanged;
+                    // A view model that already holds a trace is plotted now.
+                    if (newData.RssiTrace != null)
+                    {
+                        OnViewModelPropertyChanged(newData, new PropertyChangedEventArgs("RssiTrace"));
+                        OnViewModelPropertyChanged(newData, new PropertyChangedEventArgs("TimePosition"));
+                    }
                 }
             }
 
@@ -134,6 +140,16 @@ namespace MitaLor.SpectrumPC.Waterfall.Views
                     // The trace must have at least one sample, or the interval below divides by
                     // zero.
                     RssiTrace trace = ViewModel.RssiTrace;
+
+                    // No trace (the waterfall was cleared): the plot and the axis labels are
+                    // emptied.
+                    if (trace == null)
+                    {
+                        axisConverter = null;
+                        plot.Trace = null;
+                        dxSurface.DoRender();
+                        break;
+                    }
 
                     // Time per sample in ticks, rounded: 10 minutes over 600 samples gives 1
                     // second (10,000,000 ticks).
@@ -198,7 +214,7 @@ namespace MitaLor.SpectrumPC.Waterfall.Views
         }
         protected virtual void dxSurface_MouseUp_CursorPlacement(object sender, MouseEventArgs e)
         {
-            if (mouseDownPoint != Point.Empty)
+            if (e.Button == MouseButtons.Left && mouseDownPoint != Point.Empty)
             {
                 Point mouseUpPoint = new Point(e.X, e.Y);
 
@@ -213,13 +229,15 @@ namespace MitaLor.SpectrumPC.Waterfall.Views
                     if (graphBounds.Contains(mouseDownPoint))
                     {
                         // ConvertToXAxisFromGraphBounds expects coordinates relative to the graph
-                        // area; this also changes the stored press point.
+                        // area.
                         mouseDownPoint.X -= dxSurface.GraphBounds.X;
                         mouseDownPoint.Y -= dxSurface.GraphBounds.Y;
 
                         cursor.X = dxSurface.ConvertToXAxisFromGraphBounds(mouseDownPoint.X);
                     }
                 }
+                // A press is used by one release only.
+                mouseDownPoint = Point.Empty;
             }
         }
 

@@ -921,9 +921,9 @@ namespace VALRADOR.Windows.DirectX.Graph
 
             //
             // Be sure not to write past the right edge of the graph bounds
-            if (r.X + r.Width + 3 > graph.GraphBounds.Width)
+            if (r.X + r.Width + 3 > graph.GraphBounds.Right)
             {
-                r.X = graph.GraphBounds.Width - r.Width - 3  ;
+                r.X = graph.GraphBounds.Right - r.Width - 3  ;
             }
 
             //

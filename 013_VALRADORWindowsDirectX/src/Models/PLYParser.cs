@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 
 using SlimDX;
@@ -188,7 +189,7 @@ namespace VALRADOR.Windows.DirectX.Models {
                                 throw new FormatException("Invalid PLY header.");
                             }
                             else {
-                                state = ParserState.HEADER_VERTICIES_ELEMENT;
+                                state = ParserState.HEADER;
                                 continue;
                             }
                         }
@@ -220,12 +221,12 @@ namespace VALRADOR.Windows.DirectX.Models {
                             // The post-decrement fills slots from 0 upward: with vertexCount 8 the
                             // first line goes to slot 0 and the last to slot 7.
                             temp_verticies[vertexCount - remainingElements--] = new PositionNormalVertex {
-                                x = float.Parse(info[0]),
-                                y = float.Parse(info[1]),
-                                z = float.Parse(info[2]),
-                                nx = float.Parse(info[3]),
-                                ny = float.Parse(info[4]),
-                                nz = float.Parse(info[5])
+                                x = float.Parse(info[0], CultureInfo.InvariantCulture),
+                                y = float.Parse(info[1], CultureInfo.InvariantCulture),
+                                z = float.Parse(info[2], CultureInfo.InvariantCulture),
+                                nx = float.Parse(info[3], CultureInfo.InvariantCulture),
+                                ny = float.Parse(info[4], CultureInfo.InvariantCulture),
+                                nz = float.Parse(info[5], CultureInfo.InvariantCulture)
                             };
                         }
                         catch(Exception e) {
