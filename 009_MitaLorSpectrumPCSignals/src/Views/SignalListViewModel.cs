@@ -11,6 +11,14 @@ namespace MitaLor.SpectrumPC.Signals.Views
         SignalCollection signals;
 
         /// <summary>
+        /// The title of the docking window.
+        /// </summary>
+        public string Title
+        {
+            get { return "Signal List"; }
+        }
+
+        /// <summary>
         /// Set by the controller after the view is resolved, so the view's binding is told of it.
         /// </summary>
         public SignalCollection Signals

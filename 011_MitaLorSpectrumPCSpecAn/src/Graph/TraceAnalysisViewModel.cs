@@ -188,9 +188,8 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
 
         void ExecuteOpenFile()
         {
-            // The dialog filter lists only .peak, but OpenFiles also accepts .avg when called
-            // directly.
-            string[] files = dialogService.OpenFileDialogMulti("Trace Files|*.peak");
+            // The dialog offers both file types OpenFiles accepts.
+            string[] files = dialogService.OpenFileDialogMulti("Trace Files|*.peak;*.avg");
             OpenFiles(files);
         }
 

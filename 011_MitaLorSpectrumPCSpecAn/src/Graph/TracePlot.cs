@@ -46,12 +46,11 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
             step = segment.FrequencySpan.Resolution / TraceGraphView.GraphResolution;
 
             amplitudes = new double[segment.Count];
-            int size = Marshal.SizeOf(segment.ElementType);
+            double[] raw = ReadRaw(segment);
 
             for (int i = 0; i < amplitudes.Length; i++)
             {
-                object raw = Marshal.PtrToStructure(new IntPtr(segment.Data.ToInt64() + (long)i * size), segment.ElementType);
-                amplitudes[i] = segment.AmplitudeSpan.Offset + Convert.ToDouble(raw) * segment.AmplitudeSpan.Resolution;
+                amplitudes[i] = segment.AmplitudeSpan.Offset + raw[i] * segment.AmplitudeSpan.Resolution;
             }
 
             ComputePointsNeeded = true;
@@ -226,6 +225,39 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
         #endregion
 
         #region Private Methods
+
+        /// <summary>
+        /// The raw point values of the segment; the readers store Byte or Single points.
+        /// </summary>
+        private static double[] ReadRaw(TraceSegment segment)
+        {
+            var raw = new double[segment.Count];
+
+            if (segment.ElementType == typeof(byte))
+            {
+                var values = new byte[segment.Count];
+                Marshal.Copy(segment.Data, values, 0, values.Length);
+                Array.Copy(values, raw, values.Length);
+            }
+            else if (segment.ElementType == typeof(float))
+            {
+                var values = new float[segment.Count];
+                Marshal.Copy(segment.Data, values, 0, values.Length);
+                Array.Copy(values, raw, values.Length);
+            }
+            else
+            {
+                int size = Marshal.SizeOf(segment.ElementType);
+
+                for (int i = 0; i < raw.Length; i++)
+                {
+                    object value = Marshal.PtrToStructure(new IntPtr(segment.Data.ToInt64() + (long)i * size), segment.ElementType);
+                    raw[i] = Convert.ToDouble(value);
+                }
+            }
+
+            return raw;
+        }
 
         /// <summary>
         /// The level at a fractional point index inside the segment.
