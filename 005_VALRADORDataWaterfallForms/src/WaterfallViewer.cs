@@ -369,9 +369,9 @@ namespace VALRADOR.Data.Waterfall.Forms
                     {
                         Pan(0, selectedTraceIndex - trace);
                     }
-                    else if (selectedTraceIndex > trace + spectrogramBounds.Height)
+                    else if (selectedTraceIndex >= trace + spectrogramBounds.Height)
                     {
-                        Pan(0, selectedTraceIndex - (trace + spectrogramBounds.Height));
+                        Pan(0, selectedTraceIndex - (trace + spectrogramBounds.Height) + 1);
                     }
                     else
                     {

@@ -99,7 +99,7 @@ namespace SpectrumPC.Tests
                 viewer.Mouse("wheel", 20, 15, -120);
                 Assert.Equal(25, viewer.SelectedTraceIndex);
                 viewer.SelectedTraceIndex = 60;
-                Assert.Equal(20, viewer.StartTrace);
+                Assert.Equal(21, viewer.StartTrace); // rows 21..60: the cursor row is the last shown
                 Assert.Equal(3, cursors);
                 Assert.Throws<ArgumentOutOfRangeException>(() => viewer.SelectedTraceIndex = 80);
 
@@ -118,8 +118,8 @@ namespace SpectrumPC.Tests
                 viewer.Mouse("down", 50, 20);
                 viewer.Mouse("move", 50, 30);
                 viewer.Mouse("up", 50, 30);
-                Assert.Equal(10, viewer.StartTrace);
-                AssertShows(viewer, 1 + 50, 1 + 8, Colour(data[18, 50]));
+                Assert.Equal(11, viewer.StartTrace);
+                AssertShows(viewer, 1 + 50, 1 + 8, Colour(data[19, 50]));
             }
         }
 
