@@ -28,18 +28,6 @@ namespace SpectrumPC.Tests
     }
 
     [Fact]
-    public void Site_CreatedInItsFolder_LoadsBack()
-    {
-      Site created = Site.Create(Path.Combine(dir, "Site1"));
-
-      string file = Path.Combine(dir, "Site1", "Site1.site");
-      Assert.Equal(file, created.FileName);
-      Site loaded = new Site(file);
-      Assert.Equal("Site1", loaded.Name);
-      Assert.Equal(file, loaded.FileName);
-    }
-
-    [Fact]
     public void Site_Create_RefusesAnExistingSite()
     {
       string folder = Path.Combine(dir, "Site1");

@@ -38,27 +38,6 @@ namespace SpectrumPC.Tests
     #region Helpers
 
     /// <summary>
-    /// A .peak file in O2TraceReader's layout, one byte per point.
-    /// </summary>
-    string WritePeak(string name, double startHz, double stepHz, byte[] points)
-    {
-      string file = Path.Combine(folder, name);
-      using (var writer = new BinaryWriter(File.Create(file)))
-      {
-        writer.Write("OSCOR Green");
-        writer.Write("1.0");
-        writer.Write(7L);
-        writer.Write(startHz);
-        writer.Write(stepHz);
-        writer.Write(-150f);
-        writer.Write(0.5f);
-        writer.Write(points.Length);
-        writer.Write(points);
-      }
-      return file;
-    }
-
-    /// <summary>
     /// A trace of one segment per (start Hz, step Hz, dB values).
     /// </summary>
     static Trace MakeTrace(params Tuple<double, double, float[]>[] segments)
@@ -262,7 +241,8 @@ namespace SpectrumPC.Tests
     public void OpenFiles_AddsTheReadableTraceFilesToTheWindow()
     {
       var window = new TraceAnalysisViewModel(new TraceGraphViewModel(), null, new Controller());
-      string peak = WritePeak("sweep.peak", 10e6, 1e6, new byte[] { 0, 100, 200 });
+      string peak = Path.Combine(folder, "sweep.peak");
+      TestFiles.WriteO2Trace(peak, TestFiles.Product, 7, 10e6, 1e6, -150f, 0.5f, new byte[] { 0, 100, 200 });
 
       window.OpenFiles(new[] { peak, Path.Combine(folder, "list.signals") });
 

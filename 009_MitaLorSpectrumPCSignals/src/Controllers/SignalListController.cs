@@ -74,7 +74,7 @@ namespace MitaLor.SpectrumPC.Signals.Controllers
                 }
                 catch (Exception ex)
                 {
-                    MitaLor.SpectrumPC.Infrastructure.Interfaces.EventLogger.LogMessage("Error reading file \"" + fileName + Environment.NewLine + ex.ToString(), 3);
+                    MitaLor.SpectrumPC.Infrastructure.Interfaces.EventLogger.LogMessage("Error reading file \"" + fileName + "\"" + Environment.NewLine + ex.ToString(), 3);
                     args.AddError(new MitaLor.SpectrumPC.Infrastructure.Events.FileNoticationMessage(fileName, "The file format may be invalid or corrupted"));
                 }
             }
@@ -89,7 +89,7 @@ namespace MitaLor.SpectrumPC.Signals.Controllers
                 }
                 catch (Exception ex)
                 {
-                    MitaLor.SpectrumPC.Infrastructure.Interfaces.EventLogger.LogMessage("Error reading file \"" + fileName + Environment.NewLine + ex.ToString(), 3);
+                    MitaLor.SpectrumPC.Infrastructure.Interfaces.EventLogger.LogMessage("Error reading file \"" + fileName + "\"" + Environment.NewLine + ex.ToString(), 3);
                     args.AddError(new MitaLor.SpectrumPC.Infrastructure.Events.FileNoticationMessage(fileName, "The file format may be invalid or corrupted"));
                 }
             }

@@ -383,6 +383,9 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
                         cursor.X = dxSurface.ConvertToXAxisFromGraphBounds((float)mouseDownPoint.X);
                     }
                 }
+
+                // The press is used up, so a later right or middle release cannot place the cursor.
+                mouseDownPoint = Point.Empty;
             }
         }
 

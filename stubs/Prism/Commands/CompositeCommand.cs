@@ -17,14 +17,6 @@ namespace Microsoft.Practices.Prism.Commands
         private readonly bool monitorCommandActivity;
 
         /// <summary>
-        /// A composite that considers every registered command.
-        /// </summary>
-        public CompositeCommand()
-            : this(false)
-        {
-        }
-
-        /// <summary>
         /// A composite that, when <paramref name="monitorCommandActivity"/> is true, considers only
         /// the active children and re-queries when a child's activity changes.
         /// </summary>

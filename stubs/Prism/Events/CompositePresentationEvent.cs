@@ -20,14 +20,6 @@ namespace Microsoft.Practices.Prism.Events
         }
 
         /// <summary>
-        /// Removes the subscription made with <paramref name="subscriber"/>.
-        /// </summary>
-        public virtual void Unsubscribe(Action<TPayload> subscriber)
-        {
-            InternalUnsubscribe(subscriber);
-        }
-
-        /// <summary>
         /// Calls every subscriber with <paramref name="payload"/> before returning.
         /// </summary>
         public virtual void Publish(TPayload payload)

@@ -27,30 +27,8 @@ namespace Microsoft.Practices.Prism.Events
         }
 
         /// <summary>
-        /// Removes the subscription with <paramref name="token"/>.
-        /// </summary>
-        public virtual void Unsubscribe(SubscriptionToken token)
-        {
-            lock (subscriptions)
-                subscriptions.RemoveAll(s => s.Key == token);
-        }
-
-        /// <summary>
-        /// Removes the first subscription made with <paramref name="subscriber"/>.
-        /// </summary>
-        protected void InternalUnsubscribe(Delegate subscriber)
-        {
-            lock (subscriptions)
-            {
-                int index = subscriptions.FindIndex(s => s.Value.Equals(subscriber));
-                if (index >= 0)
-                    subscriptions.RemoveAt(index);
-            }
-        }
-
-        /// <summary>
-        /// The subscribers, in subscription order, as they stand now: subscriptions made or removed
-        /// while a publish runs take effect on the next one.
+        /// The subscribers, in subscription order, as they stand now: subscriptions made while a
+        /// publish runs take effect on the next one.
         /// </summary>
         protected Delegate[] GetSubscribers()
         {

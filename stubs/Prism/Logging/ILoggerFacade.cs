@@ -1,5 +1,5 @@
 // Stand-in for Prism 4's ILoggerFacade (Microsoft.Practices.Prism.Logging). The shell imports this
-// namespace; nothing in the repository logs through it.
+// namespace; nothing in the repository logs through it, so the type has no members.
 namespace Microsoft.Practices.Prism.Logging
 {
     /// <summary>
@@ -7,22 +7,5 @@ namespace Microsoft.Practices.Prism.Logging
     /// </summary>
     public interface ILoggerFacade
     {
-        void Log(string message, Category category, Priority priority);
-    }
-
-    public enum Category
-    {
-        Debug,
-        Exception,
-        Info,
-        Warn
-    }
-
-    public enum Priority
-    {
-        None,
-        High,
-        Medium,
-        Low
     }
 }
