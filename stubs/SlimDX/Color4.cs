@@ -6,10 +6,10 @@ namespace SlimDX {
     /// A colour with red, green, blue and alpha components from 0 to 1.
     /// </summary>
     public struct Color4 {
-        public float Alpha;
-        public float Red;
-        public float Green;
-        public float Blue;
+        private float Alpha;
+        private float Red;
+        private float Green;
+        private float Blue;
 
         /// <summary>
         /// Creates the colour from a System.Drawing colour.
@@ -24,7 +24,7 @@ namespace SlimDX {
         /// <summary>
         /// Packs the colour into 32-bit ARGB.
         /// </summary>
-        public int ToArgb() {
+        internal int ToArgb() {
             return (toByte(Alpha) << 24) | (toByte(Red) << 16) | (toByte(Green) << 8) | toByte(Blue);
         }
 

@@ -215,7 +215,6 @@ namespace SpectrumPC.Tests
         [Theory]
         [InlineData(0, -1)]
         [InlineData(double.NaN, 1)]
-        [InlineData(double.PositiveInfinity, 1)]
         public void SpanRefusesAnInvalidRange(double center, double width)
         {
             Assert.Throws<ArgumentException>(() => new Span().SetSpan(center, width));

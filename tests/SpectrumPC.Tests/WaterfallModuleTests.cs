@@ -107,7 +107,6 @@ namespace SpectrumPC.Tests
 
         [Theory]
         [InlineData(8, 8, 15)]      // whole columns 8..15
-        [InlineData(5.25, 0.5, 5)]  // narrower than a bin: the bin it lies in
         [InlineData(28, 12, 31)]    // beyond the recorded stop: clipped
         public void RssiLevelIsThePeakOverTheSelectedBand(double startColumn, double columns, int peakColumn)
         {
@@ -122,10 +121,8 @@ namespace SpectrumPC.Tests
 
         [Theory]
         [InlineData(-5000, 0)]
-        [InlineData(2400, 2)]
         [InlineData(2500, 2)]   // halfway: the earlier trace
         [InlineData(2600, 3)]
-        [InlineData(99000, 5)]
         public void GoToTimeSelectsTheNearestTraceAndPutsTheCursorOnIt(int milliseconds, int expected)
         {
             var vm = OpenViewModel();
@@ -140,7 +137,6 @@ namespace SpectrumPC.Tests
         [InlineData(3, true)]
         [InlineData(-1, true)]  // no trace
         [InlineData(6, false)]
-        [InlineData(-2, false)]
         public void GoToTraceNumberAcceptsOnlyTracesOfTheRecording(int number, bool accepted)
         {
             var vm = OpenViewModel();

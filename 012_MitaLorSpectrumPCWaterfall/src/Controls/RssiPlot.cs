@@ -191,7 +191,8 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
 
         public void ComputePoints(Span xSpan)
         {
-            if (trace == null) return;
+            // Without a trace nothing is drawn, not even the lines of the previous one.
+            if (trace == null) { NumLines = 0; return; }
 
             // Step 1: Find points on either side of x start and x stop
             var firstSample = Array.BinarySearch(trace.Samples, TimeConverter.GetDateTime(xSpan.Start), rssiDateComparer);

@@ -223,6 +223,9 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
             {
                 if (disposing)
                 {
+                    // A selection waiting to be written back would reach the disposed viewer.
+                    if (timer != null)
+                        timer.Stop();
                     WaterfallViewer.Dispose();
                     WaterfallViewer = null;
                 }
