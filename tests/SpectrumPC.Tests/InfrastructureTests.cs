@@ -84,12 +84,7 @@ namespace SpectrumPC.Tests
   /// </summary>
   public class EventLoggerTests : IDisposable
   {
-    readonly string folder = Path.Combine(Path.GetTempPath(), "EventLoggerTests" + Guid.NewGuid().ToString("N"));
-
-    public EventLoggerTests()
-    {
-      Directory.CreateDirectory(folder);
-    }
+    readonly string folder = TestFiles.NewFolder();
 
     public void Dispose()
     {

@@ -13,12 +13,11 @@ namespace SpectrumPC.Tests
   /// </summary>
   public class SignalsTests : IDisposable
   {
-    readonly string folder = Path.Combine(Path.GetTempPath(), "SignalsTests" + Guid.NewGuid().ToString("N"));
+    readonly string folder = TestFiles.NewFolder();
     readonly List<KeyValuePair<string, int>> logged = new List<KeyValuePair<string, int>>();
 
     public SignalsTests()
     {
-      Directory.CreateDirectory(folder);
       SignalFile.SetLogDel((msg, errLvl) => logged.Add(new KeyValuePair<string, int>(msg, errLvl)));
     }
 

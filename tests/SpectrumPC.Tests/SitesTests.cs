@@ -15,12 +15,7 @@ namespace SpectrumPC.Tests
   /// </summary>
   public class SitesTests : IDisposable
   {
-    private readonly string dir = Path.Combine(Path.GetTempPath(), "SitesTests" + Guid.NewGuid().ToString("N"));
-
-    public SitesTests()
-    {
-      Directory.CreateDirectory(dir);
-    }
+    private readonly string dir = TestFiles.NewFolder();
 
     public void Dispose()
     {

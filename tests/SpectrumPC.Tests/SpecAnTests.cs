@@ -23,12 +23,7 @@ namespace SpectrumPC.Tests
     /// <summary>Hz per graph unit on the X axis (TraceGraphView.GraphResolution).</summary>
     const double Resolution = TraceGraphView.GraphResolution;
 
-    readonly string folder = Path.Combine(Path.GetTempPath(), "SpecAnTests" + Guid.NewGuid().ToString("N"));
-
-    public SpecAnTests()
-    {
-      Directory.CreateDirectory(folder);
-    }
+    readonly string folder = TestFiles.NewFolder();
 
     public void Dispose()
     {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Input;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
@@ -59,12 +58,8 @@ namespace SpectrumPC.Tests
         class FileMenu : IFileMenu
         {
             public FileExtensionFilter Registered;
-            public CompositeCommand SaveCommand { get { return null; } }
-            public CompositeCommand ExportCommand { get { return null; } }
             public CompositeCommand PrintCommand { get { return null; } }
-            public ICommand OpenFile { get { return null; } }
             public void RegisterFileExtension(FileExtensionFilter extension) { Registered = extension; }
-            public void DeregisterFileExtension(FileExtensionFilter extension) { }
         }
 
         class RegionManager : IRegionManager

@@ -60,11 +60,6 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
 
         #region Properties
 
-        public TraceViewModel Trace
-        {
-            get { return trace; }
-        }
-
         public bool Visible
         {
             get { return trace.Visible; }

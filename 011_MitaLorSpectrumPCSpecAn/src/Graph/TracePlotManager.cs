@@ -101,13 +101,8 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
 
         void OnTracesCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (e.OldItems != null)
-            {
-                foreach (ITraceViewModel trace in e.OldItems)
-                    RemoveTrace(trace);
-            }
-
-            // A Reset gives no OldItems, so every trace no longer in the collection goes.
+            // Every trace no longer in the collection goes; this covers a Reset, which gives no
+            // OldItems.
             foreach (var trace in tracePlots.Keys.Where(x => !traces.Contains(x)).ToList())
                 RemoveTrace(trace);
 

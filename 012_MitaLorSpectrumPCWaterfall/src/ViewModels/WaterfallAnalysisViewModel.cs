@@ -18,7 +18,6 @@ namespace MitaLor.SpectrumPC.Waterfall.ViewModels
         private string title;
         private WaterfallDataSource waterfall;
         private int selectedTraceIndex = -1;
-        private FrequencyRange frequencySelection;
         /// <summary>
         /// Set while the selected trace is copied into the RSSI cursor time, so the time change
         /// that copy raises is not turned back into a trace.
@@ -105,12 +104,11 @@ namespace MitaLor.SpectrumPC.Waterfall.ViewModels
         /// </summary>
         public FrequencyRange FrequencySelection
         {
-            get { return frequencySelection; }
+            get { return RssiViewModel.FrequencySelection; }
             set
             {
-                if (!frequencySelection.Equals(value))
+                if (!RssiViewModel.FrequencySelection.Equals(value))
                 {
-                    frequencySelection = value;
                     RssiViewModel.FrequencySelection = value;
                     RaisePropertyChanged(() => FrequencySelection);
                 }

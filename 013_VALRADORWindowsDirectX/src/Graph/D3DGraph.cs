@@ -547,8 +547,8 @@ namespace VALRADOR.Windows.DirectX.Graph
 
         private void StartRenderLoopWhenReady()
         {
-            if (!RenderLoopRunning && IsHandleCreated && !IsDisposed &&
-                ClientRectangle.Width > 0 && ClientRectangle.Height > 0)
+            // StartRenderLoop itself does nothing while the loop runs.
+            if (IsHandleCreated && !IsDisposed && ClientRectangle.Width > 0 && ClientRectangle.Height > 0)
             {
                 StartRenderLoop();
             }
@@ -566,7 +566,7 @@ namespace VALRADOR.Windows.DirectX.Graph
             d3dDevice.SetTransform(TransformState.World, world);
             RenderGrid();
 
-            foreach (IPlot plot in plots.ToArray())
+            foreach (IPlot plot in plots)
             {
                 if (!plot.Visible)
                 {
@@ -588,7 +588,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                 d3dDevice.DrawPrimitives(PrimitiveType.LineStrip, 0, plot.NumLines);
             }
 
-            foreach (GraphAdornment adornment in adornments.ToArray())
+            foreach (GraphAdornment adornment in adornments)
             {
                 d3dDevice.SetTransform(TransformState.World, world);
                 adornment.Render(d3dDevice);

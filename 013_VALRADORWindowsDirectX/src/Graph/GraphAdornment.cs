@@ -14,10 +14,6 @@ namespace VALRADOR.Windows.DirectX.Graph
         // The graph this adornment belongs to; set through Graph by GraphAdornmentCollection
         protected D3DGraph graph;
 
-        //
-        // Whether the adornment is drawn
-        private bool visible = true;
-
         public D3DGraph Graph
         {
             get
@@ -30,17 +26,10 @@ namespace VALRADOR.Windows.DirectX.Graph
             }
         }
 
-        public virtual bool Visible
-        {
-            get
-            {
-                return visible;
-            }
-            set
-            {
-                visible = value;
-            }
-        }
+        /// <summary>
+        /// Whether the adornment is drawn.
+        /// </summary>
+        public abstract bool Visible { get; set; }
 
         /// <summary>
         /// Creates the device resources. Called when the device is created or reset, and when the

@@ -106,14 +106,6 @@ namespace VALRADOR.Windows.DirectX.Graph
             }
         }
 
-        public double MaxWidth
-        {
-            get
-            {
-                return this.maxWidth;
-            }
-        }
-
         #endregion
 
         #region Methods

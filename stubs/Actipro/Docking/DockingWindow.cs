@@ -63,7 +63,7 @@ namespace ActiproSoftware.Windows.Controls.Docking
         /// <summary>
         /// Whether the window is shown (docked, a tab or floating).
         /// </summary>
-        public bool IsOpen
+        private bool IsOpen
         {
             get { return Parent != null; }
         }
@@ -71,7 +71,7 @@ namespace ActiproSoftware.Windows.Controls.Docking
         /// <summary>
         /// Whether the window is shown in a floating window of its own.
         /// </summary>
-        public bool IsFloating
+        private bool IsFloating
         {
             get { return floatingWindow != null; }
         }

@@ -1,9 +1,7 @@
 // Stand-in for the theme settings of the Actipro WPF suite (ActiproSoftware.Windows.Themes), written
 // from their callers in this repository. The stand-in draws with the plain WPF styles, so the theme
-// settings are only kept: the registered theme catalogs, whether native controls are themed and the
-// name of the current theme.
-using System;
-using System.Collections.Generic;
+// settings are only kept: whether native controls are themed and the name of the current theme; a
+// theme catalog has nothing to register.
 
 namespace ActiproSoftware.Windows.Themes
 {
@@ -12,8 +10,6 @@ namespace ActiproSoftware.Windows.Themes
     /// </summary>
     public static class ThemeManager
     {
-        private static readonly List<Type> registeredCatalogs = new List<Type>();
-
         /// <summary>
         /// Whether the native WPF controls take the current theme.
         /// </summary>
@@ -23,12 +19,6 @@ namespace ActiproSoftware.Windows.Themes
         /// The name of the current theme (a <see cref="ThemeName"/> as text).
         /// </summary>
         public static string CurrentTheme { get; set; }
-
-        internal static void RegisterCatalog(Type catalogType)
-        {
-            if (!registeredCatalogs.Contains(catalogType))
-                registeredCatalogs.Add(catalogType);
-        }
     }
 
     /// <summary>
@@ -52,11 +42,11 @@ namespace ActiproSoftware.Windows.Themes
     public abstract class ThemeCatalogRegistrarBase<T>
     {
         /// <summary>
-        /// Registers the catalog; registering it again does nothing.
+        /// Registers the catalog: the stand-in draws with the plain WPF styles, so there is nothing
+        /// to add.
         /// </summary>
         public static void Register()
         {
-            ThemeManager.RegisterCatalog(typeof(T));
         }
     }
 }

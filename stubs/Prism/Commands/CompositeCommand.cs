@@ -68,7 +68,7 @@ namespace Microsoft.Practices.Prism.Commands
         /// <summary>
         /// True when at least one child is to be run and every child to be run can execute.
         /// </summary>
-        public virtual bool CanExecute(object parameter)
+        public bool CanExecute(object parameter)
         {
             bool hasCommandToRun = false;
             foreach (ICommand command in registeredCommands.ToArray())
@@ -85,7 +85,7 @@ namespace Microsoft.Practices.Prism.Commands
         /// <summary>
         /// Runs every child that is to be run.
         /// </summary>
-        public virtual void Execute(object parameter)
+        public void Execute(object parameter)
         {
             foreach (ICommand command in registeredCommands.ToArray())
             {
@@ -97,7 +97,7 @@ namespace Microsoft.Practices.Prism.Commands
         /// <summary>
         /// With activity monitoring, an IActiveAware child runs only while it is active.
         /// </summary>
-        protected virtual bool ShouldExecute(ICommand command)
+        private bool ShouldExecute(ICommand command)
         {
             IActiveAware activeAware = command as IActiveAware;
             return !monitorCommandActivity || activeAware == null || activeAware.IsActive;
@@ -106,7 +106,7 @@ namespace Microsoft.Practices.Prism.Commands
         /// <summary>
         /// Raises <see cref="CanExecuteChanged"/>.
         /// </summary>
-        protected virtual void OnCanExecuteChanged()
+        private void OnCanExecuteChanged()
         {
             EventHandler handler = CanExecuteChanged;
             if (handler != null)

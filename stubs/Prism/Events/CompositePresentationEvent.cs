@@ -14,9 +14,9 @@ namespace Microsoft.Practices.Prism.Events
         /// <summary>
         /// Subscribes <paramref name="action"/>; it is called on every publish.
         /// </summary>
-        public SubscriptionToken Subscribe(Action<TPayload> action)
+        public void Subscribe(Action<TPayload> action)
         {
-            return InternalSubscribe(action);
+            InternalSubscribe(action);
         }
 
         /// <summary>

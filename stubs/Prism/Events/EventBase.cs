@@ -1,29 +1,26 @@
-// Stand-in for Prism 4's EventBase and SubscriptionToken (Microsoft.Practices.Prism.Events),
-// written from their callers in this repository.
+// Stand-in for Prism 4's EventBase (Microsoft.Practices.Prism.Events), written from its callers in
+// this repository.
 using System;
 using System.Collections.Generic;
 
 namespace Microsoft.Practices.Prism.Events
 {
     /// <summary>
-    /// Base of the events that <see cref="IEventAggregator"/> hands out: holds the subscriptions.
+    /// Base of the events that <see cref="IEventAggregator"/> hands out: holds the subscribers.
     /// </summary>
     public abstract class EventBase
     {
-        private readonly List<KeyValuePair<SubscriptionToken, Delegate>> subscriptions =
-            new List<KeyValuePair<SubscriptionToken, Delegate>>();
+        private readonly List<Delegate> subscribers = new List<Delegate>();
 
         /// <summary>
-        /// Adds a subscriber and returns the token that identifies it.
+        /// Adds a subscriber.
         /// </summary>
-        protected SubscriptionToken InternalSubscribe(Delegate subscriber)
+        protected void InternalSubscribe(Delegate subscriber)
         {
             if (subscriber == null)
                 throw new ArgumentNullException("subscriber");
-            SubscriptionToken token = new SubscriptionToken();
-            lock (subscriptions)
-                subscriptions.Add(new KeyValuePair<SubscriptionToken, Delegate>(token, subscriber));
-            return token;
+            lock (subscribers)
+                subscribers.Add(subscriber);
         }
 
         /// <summary>
@@ -32,15 +29,8 @@ namespace Microsoft.Practices.Prism.Events
         /// </summary>
         protected Delegate[] GetSubscribers()
         {
-            lock (subscriptions)
-                return subscriptions.ConvertAll(s => s.Value).ToArray();
+            lock (subscribers)
+                return subscribers.ToArray();
         }
-    }
-
-    /// <summary>
-    /// Identifies one subscription to an event.
-    /// </summary>
-    public class SubscriptionToken
-    {
     }
 }

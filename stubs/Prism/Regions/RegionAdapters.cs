@@ -14,15 +14,13 @@ namespace Microsoft.Practices.Prism.Regions
     /// </summary>
     public abstract class RegionAdapterBase<T> : IRegionAdapter where T : class
     {
+        // The factory of the behaviors attached to every new region.
+        private readonly IRegionBehaviorFactory regionBehaviorFactory;
+
         protected RegionAdapterBase(IRegionBehaviorFactory regionBehaviorFactory)
         {
-            RegionBehaviorFactory = regionBehaviorFactory;
+            this.regionBehaviorFactory = regionBehaviorFactory;
         }
-
-        /// <summary>
-        /// The factory of the behaviors attached to every new region.
-        /// </summary>
-        public IRegionBehaviorFactory RegionBehaviorFactory { get; private set; }
 
         /// <summary>
         /// Makes the region, attaches the behaviors and joins the region to the control.
@@ -34,21 +32,21 @@ namespace Microsoft.Practices.Prism.Regions
                 throw new InvalidOperationException(GetType().Name + " adapts only " + typeof(T).Name + ".");
             IRegion region = CreateRegion();
             region.Name = regionName;
-            AttachBehaviors(region, target);
+            AttachBehaviors(region);
             Adapt(region, target);
             return region;
         }
 
         /// <summary>
-        /// Attaches one behavior of every kind in <see cref="RegionBehaviorFactory"/>.
+        /// Attaches one behavior of every kind in the behavior factory.
         /// </summary>
-        protected virtual void AttachBehaviors(IRegion region, T regionTarget)
+        private void AttachBehaviors(IRegion region)
         {
-            if (RegionBehaviorFactory == null)
+            if (regionBehaviorFactory == null)
                 return;
-            foreach (string key in RegionBehaviorFactory)
+            foreach (string key in regionBehaviorFactory)
             {
-                IRegionBehavior behavior = RegionBehaviorFactory.CreateFromKey(key);
+                IRegionBehavior behavior = regionBehaviorFactory.CreateFromKey(key);
                 behavior.Region = region;
                 behavior.Attach();
             }

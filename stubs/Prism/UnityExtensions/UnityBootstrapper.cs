@@ -19,12 +19,12 @@ namespace Microsoft.Practices.Prism.UnityExtensions
     public abstract class UnityBootstrapper
     {
         /// <summary>
-        /// The container, made by <see cref="CreateContainer"/>.
+        /// The container, made by <see cref="Run"/>.
         /// </summary>
         public IUnityContainer Container { get; protected set; }
 
         /// <summary>
-        /// The module catalog, made by <see cref="CreateModuleCatalog"/>.
+        /// The module catalog, made by <see cref="Run"/>.
         /// </summary>
         protected IModuleCatalog ModuleCatalog { get; set; }
 
@@ -38,15 +38,18 @@ namespace Microsoft.Practices.Prism.UnityExtensions
         /// </summary>
         public void Run()
         {
-            ModuleCatalog = CreateModuleCatalog();
+            ModuleCatalog = new ModuleCatalog();
             ConfigureModuleCatalog();
 
-            Container = CreateContainer();
+            Container = new UnityContainer();
             ConfigureContainer();
-            ConfigureServiceLocator();
+            IServiceLocator serviceLocator = Container.Resolve<IServiceLocator>();
+            ServiceLocator.SetLocatorProvider(() => serviceLocator);
 
             ConfigureRegionAdapterMappings();
-            ConfigureDefaultRegionBehaviors();
+            // The behaviors that every region gets.
+            ServiceLocator.Current.GetInstance<IRegionBehaviorFactory>()
+                .AddIfMissing(RegionActiveAwareBehavior.BehaviorKey, typeof(RegionActiveAwareBehavior));
 
             Shell = CreateShell();
             if (Shell != null)
@@ -56,15 +59,7 @@ namespace Microsoft.Practices.Prism.UnityExtensions
                 InitializeShell();
             }
 
-            InitializeModules();
-        }
-
-        /// <summary>
-        /// A new, empty <see cref="ModuleCatalog"/>.
-        /// </summary>
-        protected virtual IModuleCatalog CreateModuleCatalog()
-        {
-            return new ModuleCatalog();
+            Container.Resolve<IModuleManager>().Run();
         }
 
         /// <summary>
@@ -72,14 +67,6 @@ namespace Microsoft.Practices.Prism.UnityExtensions
         /// </summary>
         protected virtual void ConfigureModuleCatalog()
         {
-        }
-
-        /// <summary>
-        /// A new Unity container.
-        /// </summary>
-        protected virtual IUnityContainer CreateContainer()
-        {
-            return new UnityContainer();
         }
 
         /// <summary>
@@ -97,15 +84,6 @@ namespace Microsoft.Practices.Prism.UnityExtensions
         }
 
         /// <summary>
-        /// Makes ServiceLocator.Current resolve from the container.
-        /// </summary>
-        protected virtual void ConfigureServiceLocator()
-        {
-            IServiceLocator serviceLocator = Container.Resolve<IServiceLocator>();
-            ServiceLocator.SetLocatorProvider(() => serviceLocator);
-        }
-
-        /// <summary>
         /// Maps ContentControl and ItemsControl to their region adapters.
         /// </summary>
         protected virtual RegionAdapterMappings ConfigureRegionAdapterMappings()
@@ -114,15 +92,6 @@ namespace Microsoft.Practices.Prism.UnityExtensions
             regionAdapterMappings.RegisterMapping(typeof(ContentControl), ServiceLocator.Current.GetInstance<ContentControlRegionAdapter>());
             regionAdapterMappings.RegisterMapping(typeof(ItemsControl), ServiceLocator.Current.GetInstance<ItemsControlRegionAdapter>());
             return regionAdapterMappings;
-        }
-
-        /// <summary>
-        /// Registers the behaviors that every region gets.
-        /// </summary>
-        protected virtual void ConfigureDefaultRegionBehaviors()
-        {
-            IRegionBehaviorFactory factory = ServiceLocator.Current.GetInstance<IRegionBehaviorFactory>();
-            factory.AddIfMissing(RegionActiveAwareBehavior.BehaviorKey, typeof(RegionActiveAwareBehavior));
         }
 
         /// <summary>
@@ -135,14 +104,6 @@ namespace Microsoft.Practices.Prism.UnityExtensions
         /// </summary>
         protected virtual void InitializeShell()
         {
-        }
-
-        /// <summary>
-        /// Initializes the modules of the catalog through the module manager.
-        /// </summary>
-        protected virtual void InitializeModules()
-        {
-            Container.Resolve<IModuleManager>().Run();
         }
     }
 }

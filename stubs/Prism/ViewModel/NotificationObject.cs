@@ -1,6 +1,6 @@
 // Stand-in for Prism 4's NotificationObject (Microsoft.Practices.Prism.ViewModel), written from its
-// callers in this repository: a view-model base that raises PropertyChanged by name or from a
-// property expression such as () => ProjectName.
+// callers in this repository: a view-model base that raises PropertyChanged from a property
+// expression such as () => ProjectName.
 using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
@@ -21,7 +21,7 @@ namespace Microsoft.Practices.Prism.ViewModel
         /// <summary>
         /// Raises <see cref="PropertyChanged"/> for <paramref name="propertyName"/>.
         /// </summary>
-        protected virtual void RaisePropertyChanged(string propertyName)
+        private void RaisePropertyChanged(string propertyName)
         {
             PropertyChangedEventHandler handler = PropertyChanged;
             if (handler != null)
@@ -40,7 +40,7 @@ namespace Microsoft.Practices.Prism.ViewModel
         /// <summary>
         /// The name of the property read by an expression of the form () => Property.
         /// </summary>
-        protected static string ExtractPropertyName<T>(Expression<Func<T>> propertyExpression)
+        private static string ExtractPropertyName<T>(Expression<Func<T>> propertyExpression)
         {
             if (propertyExpression == null)
                 throw new ArgumentNullException("propertyExpression");

@@ -53,10 +53,10 @@ namespace SlimDX.Direct3D9 {
         }
 
         /// <summary>
-        /// Draws nothing; returns the height of the text.
+        /// Draws nothing, so the height drawn is 0.
         /// </summary>
         public int DrawString(Sprite sprite, string text, Rectangle rect, DrawTextFormat format, int color) {
-            return MeasureString(sprite, text, format).Height;
+            return 0;
         }
 
         public void Dispose() {
