@@ -587,10 +587,10 @@ namespace VALRADOR.Windows.DirectX {
             if(this.IsDisposed) {
                 return;
             }
-            // Set wakes a waiting loop early. doRender makes the next iteration draw even when not
-            // animating.
-            renderWaitEvent.Set();
+            // doRender makes the next iteration draw even when not animating; it is set before Set
+            // wakes a waiting loop early, so the woken loop finds it.
             doRender = true;
+            renderWaitEvent.Set();
         }
 
         /// <summary>

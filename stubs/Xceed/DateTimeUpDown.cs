@@ -1,6 +1,6 @@
 // Stand-in for the Xceed WPF toolkit's DateTimeUpDown, which is not served: a plain WPF control
-// holding a nullable DateTime Value (two-way by default), shown as text in a TextBox. Only what
-// 012's GoToTime.xaml uses.
+// holding a nullable DateTime Value (two-way by default), shown as text in a TextBox that commits
+// as it is typed (a text that is no time yet does not convert). Only what 012's GoToTime.xaml uses.
 using System;
 using System.Globalization;
 using System.Windows;
@@ -28,6 +28,7 @@ namespace Xceed.Wpf.Toolkit
             {
                 Source = this,
                 Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 ConverterCulture = CultureInfo.CurrentCulture,
                 TargetNullValue = string.Empty
             });

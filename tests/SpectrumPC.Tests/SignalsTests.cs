@@ -65,6 +65,7 @@ namespace SpectrumPC.Tests
 
     [Theory]
     [InlineData(".signals", "Frequency,Bandwidth,Amplitude\n1E6,abc,-80\n2E6,1000,-70\n3E6,1000\n")]
+    [InlineData(".signals", "Frequency,Bandwidth,Amplitude\n1e999,1,2\n2E6,1000,-70\n3E6,1000,-1e999\n")]
     [InlineData(".sigx", "<Signals><Signal Frequency=\"1E6\" Bandwidth=\"abc\" Amplitude=\"-80\"/><Signal Frequency=\"2E6\" Bandwidth=\"1000\" Amplitude=\"-70\"/><Signal Frequency=\"3E6\" Bandwidth=\"1000\"/></Signals>")]
     public void BadEntry_IsLoggedAsErrorAndSkipped(string extension, string content)
     {

@@ -21,6 +21,12 @@ namespace VALRADOR.Expression.Behaviors
         private Point initialMousePosition;
 
         /// <summary>
+        /// True from a left-button press on the element until its release or the start of a drag,
+        /// so moves during the modal DoDragDrop loop start no second drag.
+        /// </summary>
+        private bool isMouseDown;
+
+        /// <summary>
         /// Gets or sets the list of drag sources.
         /// </summary>
         /// <value>
@@ -76,6 +82,7 @@ namespace VALRADOR.Expression.Behaviors
             // element. A different element would give different coordinates. The cast holds
             // because the handlers are attached to AssociatedObject.
             this.initialMousePosition = e.GetPosition( Window.GetWindow( (DependencyObject)sender ) );
+            this.isMouseDown = true;
         }
 
         /// <summary>
@@ -85,6 +92,26 @@ namespace VALRADOR.Expression.Behaviors
         /// <param name="e">The <see cref="System.Windows.Input.MouseEventArgs"/> instance containing the event data.</param>
         private void OnMouseMove( object sender, MouseEventArgs e )
         {
+            if ( !this.isMouseDown || e.LeftButton != MouseButtonState.Pressed ||
+                !this.IsMovementBigEnough( this.initialMousePosition, e.GetPosition( Window.GetWindow( (DependencyObject)sender ) ) ) )
+            {
+                return;
+            }
+            this.isMouseDown = false;
+
+            // As DragSource does: each value under its own type and every interface it implements,
+            // and the originating element under "DragSource".
+            var dragObject = new DataObject();
+            dragObject.SetData( "DragSource", sender );
+            foreach ( object value in this.DragSources.Select( source => source.Value ).Where( value => value != null ) )
+            {
+                dragObject.SetData( value.GetType(), value );
+                foreach ( Type type in value.GetType().GetInterfaces() )
+                {
+                    dragObject.SetData( type, value );
+                }
+            }
+            DragDrop.DoDragDrop( (DependencyObject)sender, dragObject, DragDropEffects.Copy | DragDropEffects.Move );
         }
 
         /// <summary>
@@ -94,6 +121,7 @@ namespace VALRADOR.Expression.Behaviors
         /// <param name="e">The <see cref="System.Windows.Input.MouseButtonEventArgs"/> instance containing the event data.</param>
         private void OnMouseLeftButtonUp( object sender, MouseButtonEventArgs e )
         {
+            this.isMouseDown = false;
         }
 
         /// <summary>

@@ -133,7 +133,15 @@ namespace VALRADOR.Data.IO
 
     static double ParseDouble(string value)
     {
-      return Double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
+      try
+      {
+        return Double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
+      }
+      catch (OverflowException e)
+      {
+        // An out-of-range number makes the entry unreadable, like any other bad number.
+        throw new FormatException(e.Message, e);
+      }
     }
 
     static void Log(string msg, int errLvl)
