@@ -98,7 +98,7 @@ namespace VALRADOR.Data.Waterfall
         int blockIndex = ((y - BlockStartRow) * BlockStride) + x;
         // The absolute target minus the current position turns a relative seek into an absolute
         // one.
-        long seek = DataOffset + (blockIndex * BlockWidth * BlockHeight) - FileStream.Position;
+        long seek = DataOffset + ((long)blockIndex * BlockWidth * BlockHeight) - FileStream.Position;
         FileStream.Seek(seek, SeekOrigin.Current);
         FileStream.Read(buffer, offset, count);
       }
@@ -107,10 +107,11 @@ namespace VALRADOR.Data.Waterfall
     protected void Dispose(bool disposing)
     {
       // A second Dispose, or the finalizer after Dispose, returns here without touching the
-      // stream.
+      // stream. The finalizer leaves the stream to its own finalizer (it is null when the
+      // constructor failed to open the file).
       if (isDisposed) { return; }
 
-      FileStream.Close();
+      if (disposing) { FileStream.Close(); }
       isDisposed = true;
     }
   }

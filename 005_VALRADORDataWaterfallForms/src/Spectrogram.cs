@@ -266,6 +266,9 @@ namespace VALRADOR.Data.Waterfall.Forms
 				//we need to re-create our view buffer. Block all rendering threads (lock access to view buffer)
 				if (viewBuffer == null || viewBuffer.Size != new Size(width, height)) {
 					// A zero width or height makes the Bitmap constructor throw.
+					if (viewBuffer != null) {
+						viewBuffer.Dispose();
+					}
 					viewBuffer = new Bitmap(width, height, PixelFormat.Format32bppArgb);
 				}
 				viewBounds = new Rectangle(x, y, width, height);

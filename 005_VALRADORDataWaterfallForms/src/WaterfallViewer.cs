@@ -869,6 +869,12 @@ namespace VALRADOR.Data.Waterfall.Forms
         /// <param name="y">Y coordinate of the mouse.</param>
         private void SetCursor(int y)
         {
+            // Without a waterfall there are no traces to put the cursor on.
+            if (spectrogram == null)
+            {
+                return;
+            }
+
             // This converts the window Y into a trace index: remove the control offset, then add
             // the view's top trace.
             int ty = y - spectrogramBounds.Y + spectrogram.ViewBounds.Y;
@@ -911,7 +917,7 @@ namespace VALRADOR.Data.Waterfall.Forms
             var newTraceLoc = selectedTraceIndex - ticks;
 
             // If we're still within bounds of the trace data, allow this to be selected.
-            if (newTraceLoc >= 0 && newTraceLoc < spectrogram.Height)
+            if (spectrogram != null && newTraceLoc >= 0 && newTraceLoc < spectrogram.Height)
             {
                 SelectedTraceIndex = newTraceLoc;
             }

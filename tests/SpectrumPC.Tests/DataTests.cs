@@ -141,6 +141,32 @@ namespace SpectrumPC.Tests
             }
         }
 
+        // A block file over 2 GB is read at the block's own offset.
+        [Fact]
+        public void DataBlockFile_ReadsABlockPastTwoGigabytes()
+        {
+            var folder = TestFiles.NewFolder();
+            var big = Path.Combine(folder, "big.dat");
+            const long at = 3000L << 20;
+            try
+            {
+                using (var stream = new FileStream(big, FileMode.Create))
+                {
+                    stream.SetLength(at + 16);
+                    stream.Position = at;
+                    stream.Write(new byte[] { 1, 2, 3, 4 }, 0, 4);
+                }
+                var buffer = new byte[4];
+                using (var file = new DataBlockFile(big, 1024, 1024, 4096, 0, 0, Bin))
+                    file.GetBlock(buffer, 0, 4, 3000, 0);
+                Assert.Equal(new byte[] { 1, 2, 3, 4 }, buffer);
+            }
+            finally
+            {
+                File.Delete(big);
+            }
+        }
+
         // A bad or missing data file is reported and skipped; with none left the open fails.
         [Fact]
         public void Open_ReportsBadDataFilesAndFailsWhenNoneLoads()

@@ -124,10 +124,16 @@ namespace SpectrumPC.Tests
     }
 
     [Fact]
-    public void StartLogger_LogCannotBeOpened_ThrowsIOExceptionNamingTheFolder()
+    public void StartLogger_LogCannotBeOpened_TriesNumberedNames_ThenThrowsIOExceptionNamingTheFolder()
     {
-      // A folder in the place of the log file: TextLogger cannot open it.
-      Directory.CreateDirectory(Path.Combine(folder, "Product", "log.txt"));
+      // A folder in the place of the log file: TextLogger cannot open it, so the next name is used.
+      string product = Path.Combine(folder, "Product");
+      Directory.CreateDirectory(Path.Combine(product, "log.txt"));
+      EventLogger.StartLogger(1, folder, "Product", "log.txt");
+      Assert.Equal(Path.Combine(product, "log1.txt"), EventLogger.LogFile);
+      EventLogger.StopLogger();
+      File.Delete(EventLogger.LogFile);
+      for (int i = 1; i < 1024; i++) { Directory.CreateDirectory(Path.Combine(product, "log" + i + ".txt")); }
 
       IOException e = Assert.Throws<IOException>(() => EventLogger.StartLogger(1, folder, "Product", "log.txt"));
       Assert.StartsWith("Failed to create log file.", e.Message);

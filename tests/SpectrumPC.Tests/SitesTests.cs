@@ -58,6 +58,11 @@ namespace SpectrumPC.Tests
       events.GetEvent<SiteClosedEvent>().Subscribe(onClosed);
       SiteProject project = new SiteProject(null, events);
       Assert.False(project.CloseSiteCommand.CanExecute(null));
+      // Every command is re-queried on each load and close, so the menu follows.
+      int saveChanged = 0, createChanged = 0, openChanged = 0;
+      project.SaveSiteCommand.CanExecuteChanged += (s, e) => saveChanged++;
+      project.CreateSiteCommand.CanExecuteChanged += (s, e) => createChanged++;
+      project.OpenSiteCommand.CanExecuteChanged += (s, e) => openChanged++;
 
       // New Site: the folder is the chosen location plus the project name.
       project.CreateSiteCommand.Execute(Path.Combine(dir, "North"));
@@ -65,11 +70,13 @@ namespace SpectrumPC.Tests
       Assert.Equal(Path.Combine(dir, "North", "North.site"), loaded.FileName);
       Assert.True(project.CloseSiteCommand.CanExecute(null));
       Assert.False(project.CreateSiteCommand.CanExecute(Path.Combine(dir, "South")));
+      Assert.Equal(1, saveChanged);
 
       project.CloseSiteCommand.Execute(null);
       Assert.Same(loaded, closed);
       Assert.False(project.HasSite);
       Assert.False(project.CloseSiteCommand.CanExecute(null));
+      Assert.Equal(new[] { 2, 2 }, new[] { createChanged, openChanged });
 
       loaded = null;
       project.OpenSiteCommand.Execute(closed.FileName);

@@ -123,6 +123,19 @@ namespace SpectrumPC.Tests
             }
         }
 
+        // Clicks and the wheel before a recording is set leave the viewer as it is.
+        [Fact]
+        public void Viewer_WithoutRecording_IgnoresClickAndWheel()
+        {
+            using (var viewer = new MouseViewer { Size = new Size(66, 42) })
+            {
+                viewer.Mouse("down", 20, 15);
+                viewer.Mouse("up", 20, 15);
+                viewer.Mouse("wheel", 20, 15, -120);
+                Assert.Equal(0, viewer.SelectedTraceIndex);
+            }
+        }
+
         // Each display column shows the strongest data column it covers; outside the data the
         // spectrogram stays transparent.
         [Fact]

@@ -136,7 +136,8 @@ namespace VALRADOR.Expression.Behaviors
                 var effect = DragDrop.DoDragDrop((DependencyObject)sender, dragObject, dragEffects);
                 // After a Move drop, the item is removed from the source, and the target is
                 // expected to add it. Items cannot be modified while ItemsSource is set, so the
-                // item is removed from the source list in that case.
+                // item is removed from the source list in that case; a source that is no list
+                // keeps it.
                 if (((effect & DragDropEffects.Move) == DragDropEffects.Move) && (AssociatedObject is ItemsControl))
                 {
                     var itemsControl = (ItemsControl)AssociatedObject;
@@ -144,9 +145,9 @@ namespace VALRADOR.Expression.Behaviors
                     {
                         itemsControl.Items.Remove(draggedObject);
                     }
-                    else
+                    else if (itemsControl.ItemsSource is IList)
                     {
-                        (itemsControl.ItemsSource as IList).Remove(draggedObject);
+                        ((IList)itemsControl.ItemsSource).Remove(draggedObject);
                     }
                 }
                 // Clears state after every drag, so the next press starts fresh.

@@ -98,8 +98,14 @@ namespace VALRADOR.Expression.Behaviors
                             data = (data as ICloneable).Clone();
                         }
 
+                        // Data not offered in the requested type comes back null: nothing is
+                        // inserted, and the source keeps its item.
+                        if (data == null)
+                        {
+                            e.Effects = DragDropEffects.None;
+                        }
                         //if the item's source is a list we have to insert the new item to this list.
-                        if (itemsControl.ItemsSource == null)
+                        else if (itemsControl.ItemsSource == null)
                         {
                             // Items can only be changed directly when no ItemsSource is bound;
                             // otherwise the bound list must be changed instead.

@@ -8,8 +8,8 @@ namespace VALRADOR.Expression.Behaviors
     public class FrameworkElementDragBehavior: BehaviorBase<FrameworkElement>
     {
         /// <summary>
-        /// Set on left button down and cleared on button up. MouseMove starts a drag only while it
-        /// is set.
+        /// Set on left button down and cleared on button up or when a drag starts (the drag loop
+        /// consumes the button-up). MouseMove starts a drag only while it is set.
         /// </summary>
         private bool isMouseClicked;
         private Point initialMousePosition;
@@ -59,6 +59,7 @@ namespace VALRADOR.Expression.Behaviors
                 {
                     var data = new DataObject();
                     data.SetData(dragable.DataType, this.AssociatedObject.DataContext);
+                    this.isMouseClicked = false;
                     // DoDragDrop runs a modal loop and returns only when the drop completes or is
                     // canceled. Only Move is offered.
                     DragDrop.DoDragDrop(this.AssociatedObject, data, DragDropEffects.Move);

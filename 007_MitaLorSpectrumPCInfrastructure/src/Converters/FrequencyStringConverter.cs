@@ -95,8 +95,9 @@ namespace MitaLor.SpectrumPC.Infrastructure.Converters
             {
                 throw new FormatException("Frequency Parse");
             }
-            // Skips the single space that Convert puts before the unit.
-            string freq = val.Substring(0, unit_index - 1);
+            // The number is what is left without the unit and the spaces around it, so "2.5MHz",
+            // "2.5 MHz" and "MHz 2.5" all read 2.5.
+            string freq = val.Remove(unit_index, units[index].Length).Trim();
             // e.g. "2.500000 MHz" gives 2.5 × 10^6.
             return double.Parse(freq) * Math.Pow(10,index*3);
         }

@@ -53,13 +53,16 @@ namespace MitaLor.SpectrumPC.Infrastructure.Interfaces
                     "Please ensure this folder can be accessed, then run the program again.");
             }
             int index;
+            string fileName = logFile;
             {
-                // Create the logger to use for logging
+                // Create the logger to use for logging. When the file cannot be opened (for example
+                // another instance holds it), the next try numbers the name: log.txt, log1.txt, ...
                 for (index = 0; index < 1024; index++)
 				{
                     try
                     {
-                        logger = new TextLogger(Path.Combine(companyFolder, logFile));
+                        fileName = index == 0 ? logFile : Path.GetFileNameWithoutExtension(logFile) + index + Path.GetExtension(logFile);
+                        logger = new TextLogger(Path.Combine(companyFolder, fileName));
                     }
                     catch (Exception)
                     {
@@ -75,8 +78,8 @@ namespace MitaLor.SpectrumPC.Infrastructure.Interfaces
                     "Please ensure this program has read/write access to the folder:" + Environment.NewLine +
                     "\"" + companyFolder + "\".");
             }
-            // LogFile is set only after a logger has been created.
-            EventLogger.logFile = Path.Combine(companyFolder, logFile);
+            // LogFile is set only after a logger has been created, to the file it writes.
+            EventLogger.logFile = Path.Combine(companyFolder, fileName);
         }
 
         public static void StopLogger()

@@ -160,6 +160,8 @@ namespace MitaLor.SpectrumPC.Sites.Controllers
         /// </summary>
         private void CommandEnableChange()
         {
+            // Without a menu service no commands were made (see RegisterMenuCommands).
+            if (CloseProjectCommand == null) { return; }
             ((DelegateCommand)CloseProjectCommand).RaiseCanExecuteChanged();
             ((DelegateCommand)NewProjectCommand).RaiseCanExecuteChanged();
             ((DelegateCommand)OpenProjectCommand).RaiseCanExecuteChanged();

@@ -38,7 +38,7 @@ namespace MitaLor.SpectrumPC.Sites.Services
         public void Create(string projectFolder)
         {
             CurrentSite = Site.Create(projectFolder);
-            ((DelegateCommand)CloseSiteCommand).RaiseCanExecuteChanged();
+            CommandEnableChange();
             // Subscribers receive the new site after CurrentSite is set, so reading HasSite from a
             // handler gives true.
             eventAggregator.GetEvent<SiteLoadedEvent>().Publish(CurrentSite);
@@ -54,7 +54,7 @@ namespace MitaLor.SpectrumPC.Sites.Services
                 CurrentSite = new Site(filename);
             }
             catch { throw; }
-            ((DelegateCommand)CloseSiteCommand).RaiseCanExecuteChanged();
+            CommandEnableChange();
             eventAggregator.GetEvent<SiteLoadedEvent>().Publish(CurrentSite);
         }
         public void Close()
@@ -63,12 +63,23 @@ namespace MitaLor.SpectrumPC.Sites.Services
             // CurrentSite is cleared; if no site was open, the event carries null.
             Site closing_site = CurrentSite;
             CurrentSite = null;
-            ((DelegateCommand)CloseSiteCommand).RaiseCanExecuteChanged();
+            CommandEnableChange();
             eventAggregator.GetEvent<SiteClosedEvent>().Publish(closing_site);
         }
         public void Save()
         {
             CurrentSite.Save();
+        }
+
+        /// <summary>
+        /// Each load or close changes what all four commands allow, so all of them are re-queried.
+        /// </summary>
+        private void CommandEnableChange()
+        {
+            ((DelegateCommand<string>)CreateSiteCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand<string>)OpenSiteCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)CloseSiteCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)SaveSiteCommand).RaiseCanExecuteChanged();
         }
 
         private bool CanCreate(string filepath)
