@@ -370,8 +370,9 @@ namespace VALRADOR.Windows.DirectX {
         protected override void OnResize(EventArgs e) {
             base.OnResize(e);
             // A zero-sized client area, such as a minimized window, leaves the back buffer size
-            // and device unchanged.
-            if(d3dpp == null || ClientRectangle.Width < 1 || ClientRectangle.Height < 1) {
+            // and device unchanged. Without a device (none yet, or disposed) there is nothing to
+            // reset; InitD3DDevice takes the size then.
+            if(d3dpp == null || d3dDevice == null || ClientRectangle.Width < 1 || ClientRectangle.Height < 1) {
                 return;
             }
 
@@ -574,7 +575,8 @@ namespace VALRADOR.Windows.DirectX {
             if(!renderLoopRunning) {
                 return;
             }
-            // The thread is not joined. It exits at its next check of the flag, and renderFrame
+            // The thread is not joined. It exits at its next check of the flag or of renderThread
+            // (so a quick restart does not leave it running beside the new one), and renderFrame
             // returns early once the flag is false.
             renderLoopRunning = false;
             renderThread = null;
@@ -609,7 +611,7 @@ namespace VALRADOR.Windows.DirectX {
             // StartRenderLoop. At 30 FPS the budget is 1000 / 30 = 33 ms.
             int waitTimeMs = 1000 / maxFPS;
 
-            while(renderLoopRunning) {
+            while(renderLoopRunning && renderThread == Thread.CurrentThread) {
                 try {
                     sw.Start();
 
@@ -639,7 +641,10 @@ namespace VALRADOR.Windows.DirectX {
                     sw.Reset();
                 }
                 catch(Exception) {
-                    // Anything else is bad...
+                    // A failed frame (for example a reset refused for its anti-aliasing level) is
+                    // tried again after the idle wait, so the loop does not spin.
+                    sw.Reset();
+                    Thread.Sleep(1000);
                 }
             }
         }

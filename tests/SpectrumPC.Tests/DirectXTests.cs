@@ -176,6 +176,13 @@ namespace SpectrumPC.Tests
                 {
                     Assert.Equal(graph.ClientSize, frame.Size);
                 }
+                // Once its device is released, a resize starts the graph again on a new device.
+                graph.StopRenderLoop();
+                graph.DisposeDirect3DDevice();
+                Assert.Same(device, plot.Destroyed);
+                form.ClientSize = new Size(400, 300);
+                Assert.True(graph.RenderLoopRunning);
+                device = graph.D3DDevice;
                 form.Dispose();
                 Assert.Same(device, plot.Destroyed);
             }
@@ -295,6 +302,24 @@ namespace SpectrumPC.Tests
             Assert.Equal(1000f / graph.GraphBounds.Width, arrow.M11, 4);
             Assert.Equal(100f / graph.GraphBounds.Height, arrow.M22, 4);
             Assert.False(float.IsNaN(arrow.M33) || float.IsInfinity(arrow.M33));
+
+            // Without the bar, the arrow and the text are still drawn.
+            D3DGraphCursor noBar = new D3DGraphCursor { Style = D3DGraphCursor.CursorStyle.Arrow | D3DGraphCursor.CursorStyle.Text };
+            graph.Cursors.Add(noBar);
+            noBar.SelectedFunction = function;
+            noBar.CursorTextFormat = cursor.CursorTextFormat;
+            noBar.X = 300;
+            device.Draws.Clear();
+            noBar.AllocateD3DResources(device);
+            noBar.Render(device);
+            Assert.Equal(PrimitiveType.TriangleList, Assert.Single(device.Draws).Item1);
+            Assert.Equal(new[] { -40.0, -40.0 }, texts);
+
+            // Replacing a cursor through the indexer detaches the old one and attaches the new one.
+            D3DGraphCursor replacement = new D3DGraphCursor();
+            graph.Cursors[1] = replacement;
+            Assert.Null(noBar.Graph);
+            Assert.Same(graph, replacement.Graph);
         }
 
         [Theory]

@@ -7,6 +7,7 @@ using Microsoft.Practices.Prism.Regions;
 using MitaLor.SpectrumPC.Infrastructure.Interfaces;
 using MitaLor.SpectrumPC.Waterfall;
 using MitaLor.SpectrumPC.Waterfall.Controllers;
+using MitaLor.SpectrumPC.Waterfall.Controls;
 using MitaLor.SpectrumPC.Waterfall.Models;
 using MitaLor.SpectrumPC.Waterfall.ViewModels;
 using Unity;
@@ -98,6 +99,18 @@ namespace SpectrumPC.Tests
             Assert.Equal(First.AddSeconds(6), trace.EndTime);
             Assert.Equal(waterfall.StartFrequency, vm.FrequencySpan.Start);
             Assert.Equal(waterfall.StopFrequency, vm.FrequencySpan.Stop);
+        }
+
+        // The plot made from a trace is shown, and a sample on the range's stop counts.
+        [Fact]
+        public void RssiPlotFromATraceIsVisibleAndItsPeakCountsTheSampleOnTheStop()
+        {
+            var vm = OpenViewModel();
+            var plot = new RssiPlot(vm.RssiViewModel.RssiTrace, new TimeAxisConverter(First, TimeSpan.FromSeconds(1)));
+
+            Assert.True(plot.Visible);
+            Assert.Equal(Level(31, 3), plot.PeakYOverRange(1, 3));
+            Assert.Equal(Level(31, 2), plot.PeakYOverRange(2, 2));
         }
 
         [Theory]

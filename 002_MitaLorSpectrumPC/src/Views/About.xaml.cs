@@ -23,14 +23,16 @@ namespace MitaLor.SpectrumPC.Views
             try
             {
                 // The relative path resolves against the current working directory. If the file is
-                // missing or unreadable, the licence box stays empty.
-                FileStream fileStream = File.Open("License.rtf", FileMode.Open, FileAccess.Read, FileShare.Read);
-                System.Windows.Documents.FlowDocument document = new System.Windows.Documents.FlowDocument();
-                
+                // missing or unreadable, the licence box stays empty. The file is closed either way.
+                using (FileStream fileStream = File.Open("License.rtf", FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    System.Windows.Documents.FlowDocument document = new System.Windows.Documents.FlowDocument();
 
-                System.Windows.Documents.TextRange docRange = new System.Windows.Documents.TextRange(document.ContentStart, document.ContentEnd);
-                docRange.Load(fileStream, System.Windows.DataFormats.Rtf);
-                EULA.Document = document;
+
+                    System.Windows.Documents.TextRange docRange = new System.Windows.Documents.TextRange(document.ContentStart, document.ContentEnd);
+                    docRange.Load(fileStream, System.Windows.DataFormats.Rtf);
+                    EULA.Document = document;
+                }
             }
             catch
             {

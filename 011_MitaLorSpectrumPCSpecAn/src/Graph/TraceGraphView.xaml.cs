@@ -657,16 +657,19 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
 
             System.Windows.Point location = wfhostGraph.TranslatePoint(new System.Windows.Point(0, 0), graphLayout);
 
-            Bitmap cap = null;
+            IntPtr hBitmap;
             using (CapturedFrame frame = dxSurface.CaptureFrame())
             {
                 using (Stream s = frame.GetStream())
                 {
-                    cap = (Bitmap)System.Drawing.Image.FromStream(s);
+                    // GDI+ reads the image from its stream, so the stream stays open until the
+                    // GDI bitmap has been made; the GDI+ bitmap is released right after.
+                    using (Bitmap cap = (Bitmap)System.Drawing.Image.FromStream(s))
+                    {
+                        hBitmap = cap.GetHbitmap();
+                    }
                 }
             }
-
-            IntPtr hBitmap = cap.GetHbitmap();
             BitmapSource source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
                 Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
 

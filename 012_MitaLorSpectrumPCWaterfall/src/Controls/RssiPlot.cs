@@ -80,10 +80,9 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
         }
 
         /// <summary>
-        /// This overload does not call the default constructor, so Visible, Z and Color keep their
-        /// field defaults here.
+        /// Visible, Z and Color take the defaults of the constructor above.
         /// </summary>
-        public RssiPlot(RssiTrace trace, TimeAxisConverter converter)
+        public RssiPlot(RssiTrace trace, TimeAxisConverter converter) : this()
         {
             Trace = trace;
             TimeConverter = converter;
@@ -248,11 +247,13 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
 
             if (firstSample < 0)
                 firstSample = ~firstSample;
-            // Unlike in ComputePoints the stop index is not reduced by one, and the loop excludes
-            // it, so a sample lying exactly on xStop is not counted. If no sample is in range the
-            // result is NaN, as between two samples without neighbours.
+            // The loop excludes the stop index: a miss gives the first sample after xStop, and a
+            // sample lying exactly on xStop is moved past so that it is counted. If no sample is
+            // in range the result is NaN, as between two samples without neighbours.
             if (lastSample < 0)
                 lastSample = ~lastSample;
+            else
+                ++lastSample;
 
             double peak = Double.NegativeInfinity;
             for (int sample = firstSample; sample < lastSample; ++sample)
@@ -385,7 +386,9 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
                 stream = vertexBuffer.Lock(0, Marshal.SizeOf(typeof(PositionColorVertex)) * count, LockFlags.None);
                 stream.WriteRange(vertices.ToArray(), startIndex, count);
             }
-            catch (Exception) { }
+            // No buffer (its creation failed) or a failed lock: nothing is drawn rather than an
+            // empty or stale buffer.
+            catch (Exception) { NumLines = 0; }
             finally
             {
                 try

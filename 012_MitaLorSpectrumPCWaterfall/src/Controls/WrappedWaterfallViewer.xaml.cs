@@ -33,6 +33,9 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
             // The viewer starts with its cursor on trace 0; this matches the default of -1, no
             // trace.
             WaterfallViewer.SelectedTraceIndex = -1;
+            // A span of its own: the metadata default is one object shared by every viewer, so
+            // unbound viewers would write their ranges into each other's span.
+            FrequencySpan = new GraphSpan();
             // No timer in design mode; selection changes in the designer would then fail at
             // timer.IsEnabled.
             if (!DesignerProperties.GetIsInDesignMode(this))
@@ -226,6 +229,8 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
                     // A selection waiting to be written back would reach the disposed viewer.
                     if (timer != null)
                         timer.Stop();
+                    // The span may outlive this control; its changes must no longer reach it.
+                    FrequencySpan.SpanChanged -= OnSpanChanged;
                     WaterfallViewer.Dispose();
                     WaterfallViewer = null;
                 }

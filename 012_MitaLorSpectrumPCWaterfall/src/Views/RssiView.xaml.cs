@@ -80,6 +80,11 @@ namespace MitaLor.SpectrumPC.Waterfall.Views
         {
             if (p)
             {
+                // The view model may live on; its changes must no longer reach this view.
+                if (ViewModel != null)
+                {
+                    ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+                }
                 wfhostGraph.Dispose();
                 wfhostGraph = null;
             }

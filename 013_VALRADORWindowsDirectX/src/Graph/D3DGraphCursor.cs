@@ -575,7 +575,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                     // because each dash needs two vertices. For example, a 650-pixel-high plot
                     // gives 65 dashes and 130 vertices, and anything over 2000 pixels stops at 100
                     // dashes. A plot under 10 pixels high gives zero dashes, so nothing is
-                    // written, numBarLines becomes 0 and Render returns before drawing.
+                    // written, numBarLines becomes 0 and Render draws no bar.
                     int barCt = graph.GraphBounds.Height / 10;
 
                     if (barCt > (NUM_LINE_VERTICES >> 1))
@@ -1375,8 +1375,7 @@ namespace VALRADOR.Windows.DirectX.Graph
             // Sanity checks
             if ((graph == null) ||
                 (d3dDevice == null) ||
-                (visible == false) ||
-                (numBarLines < 1))
+                (visible == false))
             {
                 return;
             }
@@ -1394,8 +1393,8 @@ namespace VALRADOR.Windows.DirectX.Graph
             }
 
             //
-            // If we're supposed to show the bar, render it now.
-            if ((byte)(style & CursorStyle.Bar) == (byte)CursorStyle.Bar)
+            // If we're supposed to show the bar, render it now (when it has any dashes).
+            if (((byte)(style & CursorStyle.Bar) == (byte)CursorStyle.Bar) && (numBarLines > 0))
             {
                 RenderLine(d3dDevice);
             }

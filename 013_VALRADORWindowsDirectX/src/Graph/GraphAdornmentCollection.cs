@@ -35,6 +35,20 @@ namespace VALRADOR.Windows.DirectX.Graph {
             item.Graph = null;
         }
 
+        protected override void SetItem(int index, GraphAdornment item) {
+            // Replacing is a removal of the old item and an insert of the new one.
+            if(item.Graph != null) {
+                throw new ArgumentException("Adornment already belongs to a graph");
+            }
+
+            GraphAdornment old = base[index];
+            base.SetItem(index, item);
+            graph.RemoveAdornment(old);
+            old.Graph = null;
+            item.Graph = graph;
+            graph.AddAdornment(item);
+        }
+
         protected override void ClearItems() {
             // Every item is detached before the base list is emptied, because Items is empty
             // afterwards.
