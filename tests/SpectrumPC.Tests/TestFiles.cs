@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 using System.Xml;
+using Xunit;
+
+// libgdiplus measures and draws text through Pango, which crashes when two test classes draw at
+// once: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SpectrumPC.Tests
 {
