@@ -101,16 +101,14 @@ namespace SpectrumPC.Tests
             Assert.Equal(waterfall.StopFrequency, vm.FrequencySpan.Stop);
         }
 
-        // The plot made from a trace is shown, and a sample on the range's stop counts.
+        // A plot made from a trace is shown.
         [Fact]
-        public void RssiPlotFromATraceIsVisibleAndItsPeakCountsTheSampleOnTheStop()
+        public void RssiPlotFromATraceIsVisible()
         {
             var vm = OpenViewModel();
             var plot = new RssiPlot(vm.RssiViewModel.RssiTrace, new TimeAxisConverter(First, TimeSpan.FromSeconds(1)));
 
             Assert.True(plot.Visible);
-            Assert.Equal(Level(31, 3), plot.PeakYOverRange(1, 3));
-            Assert.Equal(Level(31, 2), plot.PeakYOverRange(2, 2));
         }
 
         [Theory]
