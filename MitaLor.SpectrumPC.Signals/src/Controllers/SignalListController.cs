@@ -37,8 +37,7 @@ namespace MitaLor.SpectrumPC.Signals.Controllers
             //register our file extension to be opened with our file menu
             if (fileMenu != null)
             {
-                var filter = new FileExtensionFilter("OSCOR Signals", CsvExtension);
-                fileMenu.RegisterFileExtension(filter);
+                fileMenu.RegisterFileExtension(new FileExtensionFilter("OSCOR Signals", CsvExtension));
                 fileMenu.RegisterFileExtension(new FileExtensionFilter("Signals", SignalsModule.SignalFileExtension));
             }
         }
