@@ -342,17 +342,17 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
             vertices.Add(interpolatedVertex);
         }
 
-        private static int GetColorIndex(GradientKeyValue[] sortedKeys, RssiSample firstSample)
+        private static int GetColorIndex(GradientKeyValue[] sortedKeys, RssiSample sample)
         {
             // A key equal to the sample's dB counts as crossed, so the index moves one past it;
             // the result is the count of keys at or below the level. For example keys at -90 and
             // -60 with a sample at -60 give 2, and a sample at -75 gives 1.
-            int startColor = Array.BinarySearch(sortedKeys, firstSample, gradientKeyComparer);
-            if (startColor < 0)
-                startColor = ~startColor;
+            int colorIndex = Array.BinarySearch(sortedKeys, sample, gradientKeyComparer);
+            if (colorIndex < 0)
+                colorIndex = ~colorIndex;
             else
-                ++startColor;
-            return startColor;
+                ++colorIndex;
+            return colorIndex;
         }
 
         private void CreateVertexBuffer(int vertices)

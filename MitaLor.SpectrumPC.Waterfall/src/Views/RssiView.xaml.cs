@@ -76,9 +76,9 @@ namespace MitaLor.SpectrumPC.Waterfall.Views
             Dispose(false);
         }
 
-        private void Dispose(bool p)
+        private void Dispose(bool disposing)
         {
-            if (p)
+            if (disposing)
             {
                 // The view model may live on; its changes must no longer reach this view.
                 if (ViewModel != null)
