@@ -193,7 +193,7 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
             // Without a trace nothing is drawn, not even the lines of the previous one.
             if (trace == null) { NumLines = 0; return; }
 
-            // Step 1: Find points on either side of x start and x stop
+            // Find points on either side of x start and x stop
             var firstSample = Array.BinarySearch(trace.Samples, TimeConverter.GetDateTime(xSpan.Start), rssiDateComparer);
             var lastSample = Array.BinarySearch(trace.Samples, TimeConverter.GetDateTime(xSpan.Stop), rssiDateComparer);
 
@@ -211,7 +211,7 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
                 return;
             }
 
-            // Step 2: Graph all the lines
+            // Graph all the lines
             GraphRssi(firstSample, lastSample);
         }
 
@@ -274,8 +274,7 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
             var samples = trace.Samples;
             var sortedKeys = key.GetSortedKeys();
 
-            var firstRssi = new PositionColorVertex { x = (float)TimeConverter.GetAxisValue(samples[firstSample].Time), y = (float)samples[firstSample].dB, Color = (uint)key.GetColor(samples[firstSample].dB).ToArgb() };
-            PositionColorVertex lastVertex = firstRssi;
+            PositionColorVertex lastVertex = new PositionColorVertex { x = (float)TimeConverter.GetAxisValue(samples[firstSample].Time), y = (float)samples[firstSample].dB, Color = (uint)key.GetColor(samples[firstSample].dB).ToArgb() };
             vertices.Add(lastVertex);
 
             PositionColorVertex vertex;

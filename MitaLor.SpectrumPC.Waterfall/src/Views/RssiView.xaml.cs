@@ -158,7 +158,7 @@ namespace MitaLor.SpectrumPC.Waterfall.Views
 
                     // Time per sample in ticks, rounded: 10 minutes over 600 samples gives 1
                     // second (10,000,000 ticks).
-                    TimeSpan interval = new TimeSpan((long)Math.Round((double)(trace.EndTime.Ticks - trace.StartTime.Ticks) / (double)trace.Samples.Length));
+                    TimeSpan interval = new TimeSpan((long)Math.Round((double)(trace.EndTime.Ticks - trace.StartTime.Ticks) / trace.Samples.Length));
 
                     axisConverter = new TimeAxisConverter(trace.StartTime, interval);
 
@@ -223,7 +223,7 @@ namespace MitaLor.SpectrumPC.Waterfall.Views
             {
                 Point mouseUpPoint = new Point(e.X, e.Y);
 
-                float distance = (float)Math.Sqrt(Math.Pow((double)(mouseUpPoint.X - mouseDownPoint.X), 2) + Math.Pow((double)(mouseUpPoint.Y - mouseDownPoint.Y), 2));
+                float distance = (float)Math.Sqrt(Math.Pow(mouseUpPoint.X - mouseDownPoint.X, 2) + Math.Pow(mouseUpPoint.Y - mouseDownPoint.Y, 2));
 
                 // Only a near-click, under 10 pixels of movement, places the cursor; a drag moves
                 // nothing here.
