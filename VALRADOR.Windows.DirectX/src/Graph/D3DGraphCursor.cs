@@ -567,7 +567,7 @@ namespace VALRADOR.Windows.DirectX.Graph
             {
                 //
                 // If we're drawing the bar, we need to generate lines in the y dimension
-                if ((byte)(style & CursorStyle.Bar) == (byte)CursorStyle.Bar)
+                if ((style & CursorStyle.Bar) == CursorStyle.Bar)
                 {
                     double t = ySpan.Start ;
 
@@ -583,7 +583,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                         barCt = (NUM_LINE_VERTICES >> 1);
                     }
 
-                    double scaleY = ySpan.Width / (double)barCt;
+                    double scaleY = ySpan.Width / barCt;
                     // Each dash covers 60% of one step and the remaining 40% is the gap before the
                     // next dash starts.
                     double targetY = 0.6 * scaleY;
@@ -624,7 +624,7 @@ namespace VALRADOR.Windows.DirectX.Graph
             }
             else if (orientation == CursorOrientation.Horizontal)
             {
-                if ((byte)(style & CursorStyle.Bar) == (byte)CursorStyle.Bar)
+                if ((style & CursorStyle.Bar) == CursorStyle.Bar)
                 {
                     double t = xSpan.Start;
                     // The dash count here comes from the span width in axis units, truncated to an
@@ -636,7 +636,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                         barCt = (NUM_LINE_VERTICES >> 1);
                     }
 
-                    double scaleX = xSpan.Width / (double)barCt;
+                    double scaleX = xSpan.Width / barCt;
                     double targetX = 0.6 * scaleX;
 
                     for (int i = 0; i < barCt; ++i)
@@ -680,7 +680,7 @@ namespace VALRADOR.Windows.DirectX.Graph
             {
                 return;
             }
-            if ((byte)(style & CursorStyle.Arrow) != (byte)CursorStyle.Arrow)
+            if ((style & CursorStyle.Arrow) != CursorStyle.Arrow)
             {
                 return;
             }
@@ -912,7 +912,7 @@ namespace VALRADOR.Windows.DirectX.Graph
             //
             // If we're rendering an arrow then we need to distance the text some distance
             //  above the arrow
-            if ((byte)(Style & CursorStyle.Arrow) == (byte)CursorStyle.Arrow)
+            if ((Style & CursorStyle.Arrow) == CursorStyle.Arrow)
             {
                 // When the arrow is shown, the label is lifted by the arrow's height so it sits
                 // above the arrow's top rather than overlapping it.
@@ -993,7 +993,7 @@ namespace VALRADOR.Windows.DirectX.Graph
             // Compute the amount to rotate the arrow head
             Matrix mtxOrig = d3dDevice.GetTransform(TransformState.World);
             this.arrowRotation = 0 ;
-            Matrix mtxArrowRotation = Matrix.RotationY((float)this.arrowRotation);
+            Matrix mtxArrowRotation = Matrix.RotationY(this.arrowRotation);
 
             if (graph.Animating)
             {
@@ -1011,7 +1011,7 @@ namespace VALRADOR.Windows.DirectX.Graph
             Matrix mtxScale = Matrix.Scaling(
                 verticalScaleFactor, 
                 horizontalScaleFactor, 
-                arrowZAdvance / (float)arrowFmt.Width);
+                arrowZAdvance / arrowFmt.Width);
 
             //
             // Matrix to translate the arrow to the correct X and Y positions on the graph
@@ -1394,7 +1394,7 @@ namespace VALRADOR.Windows.DirectX.Graph
 
             //
             // If we're supposed to show the bar, render it now (when it has any dashes).
-            if (((byte)(style & CursorStyle.Bar) == (byte)CursorStyle.Bar) && (numBarLines > 0))
+            if (((style & CursorStyle.Bar) == CursorStyle.Bar) && (numBarLines > 0))
             {
                 RenderLine(d3dDevice);
             }
@@ -1402,7 +1402,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                  
             // If we're supposed to show the arrow or text, then we need
             //	to ask the selected function for the current value at this location.
-            if (((byte)(style & (CursorStyle.Arrow | CursorStyle.Text)) != 0) && (selectedFunction != null))
+            if (((style & (CursorStyle.Arrow | CursorStyle.Text)) != 0) && (selectedFunction != null))
             {
                 // Our X location on the graph maps to what position in the graph bounds?
                 int xIndex = (int)(graph.ConvertFromXAxisToGraphBounds((float)X));
@@ -1427,13 +1427,13 @@ namespace VALRADOR.Windows.DirectX.Graph
                 }
 
                 // If we're supposed to show the arrow render it now.
-                if ((byte)(style & CursorStyle.Arrow) == (byte)CursorStyle.Arrow)
+                if ((style & CursorStyle.Arrow) == CursorStyle.Arrow)
                 {
                     RenderArrow(d3dDevice, v);
                 }
 
                 // If we're supposed to show the cursor's text, render it now.
-                if ((byte)(style & CursorStyle.Text) == (byte)CursorStyle.Text)
+                if ((style & CursorStyle.Text) == CursorStyle.Text)
                 {
                     RenderText(X,v);
                 }
