@@ -979,8 +979,8 @@ namespace VALRADOR.Windows.DirectX.Graph
             //
             // Compute amount to scale up the arrow along the horizontal and vertical
             //  dimensions
-            float horizontalScaleFactor = (float)(ySpan.Width / graph.GraphBounds.Height);
-            float verticalScaleFactor = (float)(xSpan.Width / graph.GraphBounds.Width);
+            float yScaleFactor = (float)(ySpan.Width / graph.GraphBounds.Height);
+            float xScaleFactor = (float)(xSpan.Width / graph.GraphBounds.Width);
 
             // 
             // Place the arrow a little bit towards the front of the plot so that
@@ -1009,8 +1009,8 @@ namespace VALRADOR.Windows.DirectX.Graph
             // Compute the scaling matrix to scale the arrow with the graph and the
             //  arrow format
             Matrix mtxScale = Matrix.Scaling(
-                verticalScaleFactor, 
-                horizontalScaleFactor, 
+                xScaleFactor, 
+                yScaleFactor, 
                 arrowZAdvance / arrowFmt.Width);
 
             //
