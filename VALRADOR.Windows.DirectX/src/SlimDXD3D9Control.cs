@@ -678,7 +678,7 @@ namespace VALRADOR.Windows.DirectX {
                 }
 
                 // Get the world matrix...
-                @d3dDevice.GetTransform(TransformState.World);
+                d3dDevice.GetTransform(TransformState.World);
                 try {
                     // Handler exceptions are swallowed so EndScene and Present still run and the
                     // loop keeps going.
@@ -724,7 +724,7 @@ namespace VALRADOR.Windows.DirectX {
             }
 
             // Get the world matrix...
-            @d3dDevice.GetTransform(TransformState.World);
+            d3dDevice.GetTransform(TransformState.World);
             try {
                 OnRender();
             }
