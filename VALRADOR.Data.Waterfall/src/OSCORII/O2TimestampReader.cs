@@ -89,10 +89,10 @@ namespace VALRADOR.Data.Waterfall.OSCORII
       Dispose(false);
     }
 
-    void Dispose(bool p)
+    void Dispose(bool disposing)
     {
       // The reader is closed only on an explicit Dispose. The finalizer path leaves it alone.
-      if (p && reader != null) { reader.Close(); }
+      if (disposing && reader != null) { reader.Close(); }
     }
   }
 }
