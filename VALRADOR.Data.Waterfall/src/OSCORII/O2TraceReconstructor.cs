@@ -33,22 +33,22 @@ namespace VALRADOR.Data.Waterfall.OSCORII {
 			
 			// Bin index of the waterfall start, rounded to nearest; column indices below are made
 			// relative to it.
-			int selectedIdx = (int)((waterfall.StartFrequency / waterfall.SelectedResolution) + 0.5);
+			int waterfallStartIdx = (int)((waterfall.StartFrequency / waterfall.SelectedResolution) + 0.5);
 			int startIdx = (int)Math.Floor(startFrequency / waterfall.SelectedResolution);
 			int stopIdx = (int)Math.Ceiling(stopFrequency / waterfall.SelectedResolution);
 			
-			if (startIdx < selectedIdx) {
-				startIdx = selectedIdx;
+			if (startIdx < waterfallStartIdx) {
+				startIdx = waterfallStartIdx;
 			}
 			
-			// stopIdx is exclusive and the last recorded column is selectedIdx + Width - 1, so
-			// stopIdx never exceeds selectedIdx + Width.
-			if (stopIdx > (selectedIdx + waterfall.Width)) {
-				stopIdx = selectedIdx + waterfall.Width;
+			// stopIdx is exclusive and the last recorded column is waterfallStartIdx + Width - 1, so
+			// stopIdx never exceeds waterfallStartIdx + Width.
+			if (stopIdx > (waterfallStartIdx + waterfall.Width)) {
+				stopIdx = waterfallStartIdx + waterfall.Width;
 			}
 			
-			startIdx -= selectedIdx;
-			stopIdx -= selectedIdx;
+			startIdx -= waterfallStartIdx;
+			stopIdx -= waterfallStartIdx;
 			
 			var resultSegment = new TraceSegment {
 				AmplitudeSpan = new SpanProperties {
