@@ -183,11 +183,11 @@ namespace MitaLor.SpectrumPC.Sites.Controllers
             System.IO.Directory.CreateDirectory(path);
 
             //defaultName
-            int num = 0;
-            while (System.IO.Directory.Exists(path + "\\Site" + ++num)) ;
+            int siteNumber = 0;
+            while (System.IO.Directory.Exists(path + "\\Site" + ++siteNumber)) ;
             // The loop pre-increments, so the first candidate is Site1. If Site1 and Site2 already
             // exist as folders under the default path, the suggested name is Site3.
-            string defaultName = "Site" + num;
+            string defaultName = "Site" + siteNumber;
 
             var newProject = Container.Resolve<NewProjectView>();
             newProject.ViewModel.LocationPath = path;
