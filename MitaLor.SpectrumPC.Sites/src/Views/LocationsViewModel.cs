@@ -19,16 +19,16 @@ namespace MitaLor.SpectrumPC.Sites.Views
             Locations = new ObservableCollection<LocationNode>();
             // Builds two levels: A holds A1 and A2, while B and C sit at the top level beside A,
             // giving three root nodes.
-            LocationNode root = new LocationNode(new Location("Location A"));
-            LocationNode child1 = new LocationNode(new Location("Location A1"));
-            LocationNode child2 = new LocationNode(new Location("Location A2"));
-            LocationNode child3 = new LocationNode(new Location("Location B"));
-            LocationNode child4 = new LocationNode(new Location("Location C"));
-            root.Children.Add(child1);
-            root.Children.Add(child2);
-            Locations.Add(root);
-            Locations.Add(child3);
-            Locations.Add(child4);
+            LocationNode nodeA = new LocationNode(new Location("Location A"));
+            LocationNode nodeA1 = new LocationNode(new Location("Location A1"));
+            LocationNode nodeA2 = new LocationNode(new Location("Location A2"));
+            LocationNode nodeB = new LocationNode(new Location("Location B"));
+            LocationNode nodeC = new LocationNode(new Location("Location C"));
+            nodeA.Children.Add(nodeA1);
+            nodeA.Children.Add(nodeA2);
+            Locations.Add(nodeA);
+            Locations.Add(nodeB);
+            Locations.Add(nodeC);
 
         }
 
