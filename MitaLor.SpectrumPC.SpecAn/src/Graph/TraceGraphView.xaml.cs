@@ -549,9 +549,9 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
         private String XAxisFormatter(double value)
         {
             // Wrap the value to format
-            value *= 25000000.0 / 2048;
-            // The thresholds are strict, so exactly 1 GHz shows as "1000.000000 MHz". The scale
-            // factor above equals GraphResolution, so one unit reads "12.207 kHz".
+            value *= GraphResolution;
+            // The thresholds are strict, so exactly 1 GHz shows as "1000.000000 MHz". One unit
+            // reads "12.207 kHz".
             if (value > 1e9)    // GHz
             {
                 double displayed = value / 1e9;
