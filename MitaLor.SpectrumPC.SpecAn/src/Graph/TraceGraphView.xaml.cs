@@ -490,8 +490,8 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
                 case System.Windows.Forms.Keys.OemMinus:
                     if (e.Shift)
                     {
-                        Span tmp = dxSurface.XSpan;
-                        tmp.SetSpan((tmp.Min + tmp.Max) / 2, tmp.Max - tmp.Min);
+                        Span xSpan = dxSurface.XSpan;
+                        xSpan.SetSpan((xSpan.Min + xSpan.Max) / 2, xSpan.Max - xSpan.Min);
                     }
                     else
                     {
@@ -581,13 +581,13 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
         private void UpdateCursor()
         {
             // Inverse of cursor_XChanged: 1 GHz / 12207.03125 Hz = 81920 graph units.
-            double oscSpan = ViewModel.CursorFrequency / GraphResolution;
+            double cursorX = ViewModel.CursorFrequency / GraphResolution;
 
             // Assign only on change, so XChanged does not fire again for a value the view model
             // already holds.
-            if (cursor.X != oscSpan)
+            if (cursor.X != cursorX)
             {
-                cursor.X = oscSpan;
+                cursor.X = cursorX;
             }
         }
 
