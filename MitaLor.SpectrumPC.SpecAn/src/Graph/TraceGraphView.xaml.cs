@@ -283,7 +283,7 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
             }
         }
         #endregion // Protected Members
-#region Tangential Ownership
+#region Native Methods
         [DllImport("gdi32.dll")]
         public static extern bool DeleteObject(IntPtr hObject);
 #endregion
