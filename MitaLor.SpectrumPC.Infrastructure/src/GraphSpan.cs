@@ -49,7 +49,7 @@ namespace MitaLor.SpectrumPC.Infrastructure
                 // Decimal arithmetic reduces rounding error, e.g. center 0.3 and width 0.2 give
                 // exactly 0.2. Decimal casts throw OverflowException for values beyond the decimal
                 // range.
-                return (double)((decimal)this.center - (decimal)this.width / (decimal)2);
+                return (double)((decimal)this.center - (decimal)this.width / 2);
             }
         }
 
@@ -61,7 +61,7 @@ namespace MitaLor.SpectrumPC.Infrastructure
         {
             get
             {
-                return (double)((decimal)this.center + (decimal)this.width / (decimal)2);
+                return (double)((decimal)this.center + (decimal)this.width / 2);
             }
         }
 
@@ -226,7 +226,7 @@ namespace MitaLor.SpectrumPC.Infrastructure
             }
             // The center and width are computed in decimal, e.g. start 1 and stop 3 give center 2
             // and width 2.
-            SetCenterWidth((double)(((decimal)stop + (decimal)start) / (decimal)2), (double)((decimal)stop - (decimal)start));
+            SetCenterWidth((double)(((decimal)stop + (decimal)start) / 2), (double)((decimal)stop - (decimal)start));
         }
 
         /// <summary>
