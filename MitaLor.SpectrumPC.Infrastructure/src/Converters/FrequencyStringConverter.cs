@@ -79,13 +79,13 @@ namespace MitaLor.SpectrumPC.Infrastructure.Converters
             string val = value.ToString();
             bool found = false;
             int index = 0;
-            int unit_index = -1;
+            int unit_position = -1;
             // The search runs from the largest unit down, because "Hz" is also found inside "kHz"
             // and "MHz".
             for (index = units.Length - 1; index >= 0; index--)
 			{
-			    unit_index = val.IndexOf(units[index]);
-                if (unit_index != -1)
+			    unit_position = val.IndexOf(units[index]);
+                if (unit_position != -1)
                 {
                     found = true;
                     break;
@@ -97,7 +97,7 @@ namespace MitaLor.SpectrumPC.Infrastructure.Converters
             }
             // The number is what is left without the unit and the spaces around it, so "2.5MHz",
             // "2.5 MHz" and "MHz 2.5" all read 2.5.
-            string freq = val.Remove(unit_index, units[index].Length).Trim();
+            string freq = val.Remove(unit_position, units[index].Length).Trim();
             // e.g. "2.500000 MHz" gives 2.5 × 10^6.
             return double.Parse(freq) * Math.Pow(10,index*3);
         }
