@@ -23,7 +23,7 @@ namespace MitaLor.SpectrumPC.Menu.MainMenu
 		/// <summary>
 		/// Returns the same style for every group and nesting level.
 		/// </summary>
-		public static GroupStyle SelectGroupStyle(CollectionViewGroup grp, int target)
+		public static GroupStyle SelectGroupStyle(CollectionViewGroup grp, int level)
 		{
 		    return Style;
 		}
