@@ -73,11 +73,11 @@ namespace MitaLor.SpectrumPC.Menu.MainMenu
 			// every extension, e.g. Name "Spectra" with ".spc" and ".csv" gives
 			// "Spectra|*.spc;*.csv".
 			IEnumerable<string> types = FileTypes.Select (x => x.Name + "|" + string.Join (";", x.Extensions.Select (y => "*" + y)));
-			string extensions = string.Format ("All Types|{0}|{1}", string.Join (";", aggregateTypeStrings), string.Join ("|", types));
+			string filter = string.Format ("All Types|{0}|{1}", string.Join (";", aggregateTypeStrings), string.Join ("|", types));
 
 			var dialogs = ServiceLocator.Current.GetInstance<IDialogService> ();
 
-			string[] filenames = dialogs.OpenFileDialogMulti (extensions);
+			string[] filenames = dialogs.OpenFileDialogMulti (filter);
 			// A cancelled dialog may give an empty array or a single empty name; both mean nothing
 			// to open.
 			if (filenames.Length == 0 || filenames[0] == string.Empty)
