@@ -16,7 +16,7 @@ namespace VALRADOR.Expression.Behaviors
         /// Direction of the next nudge; it alternates so the offset returns to its start every
         /// second move.
         /// </summary>
-        private bool flag;
+        private bool nudged;
         #endregion
 
         #region private methods
@@ -57,8 +57,8 @@ namespace VALRADOR.Expression.Behaviors
         {
             // Changing HorizontalOffset makes the Popup recompute its position. Moving +0.01 and
             // then -0.01 keeps the net drift at 0 or 0.01.
-            AssociatedObject.HorizontalOffset += flag ? -.01 : .01;
-            flag = !flag;
+            AssociatedObject.HorizontalOffset += nudged ? -.01 : .01;
+            nudged = !nudged;
         }
     }
 }
