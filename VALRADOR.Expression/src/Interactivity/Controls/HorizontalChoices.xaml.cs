@@ -8,28 +8,27 @@ namespace VALRADOR.Expression.Interactivity.Controls
     public partial class HorizontalChoices : UserControl
     {
         /// <summary>
-        /// Registered under the name ChoiceTemplate, which XAML and bindings use. The field name
-        /// differs, but it must stay paired with the ChoiceTemplate wrapper.
+        /// Registered under the name ChoiceTemplate, which XAML and bindings use.
         /// </summary>
-        public static readonly DependencyProperty MessageTemplateProperty =
+        public static readonly DependencyProperty ChoiceTemplateProperty =
             DependencyProperty.Register( "ChoiceTemplate", typeof( DataTemplate ), typeof( HorizontalChoices ),
-            new UIPropertyMetadata( null, OnMessageTemplateChanged ) );
+            new UIPropertyMetadata( null, OnChoiceTemplateChanged ) );
 
         public DataTemplate ChoiceTemplate
         {
             get
             {
-                return (DataTemplate)this.GetValue( MessageTemplateProperty );
+                return (DataTemplate)this.GetValue( ChoiceTemplateProperty );
             }
 
             set
             {
-                this.SetValue( MessageTemplateProperty, value );
+                this.SetValue( ChoiceTemplateProperty, value );
             }
         }
 
 
-        private static void OnMessageTemplateChanged( DependencyObject o, DependencyPropertyChangedEventArgs args )
+        private static void OnChoiceTemplateChanged( DependencyObject o, DependencyPropertyChangedEventArgs args )
         {
             HorizontalChoices c = (HorizontalChoices)o;
             // Runs only on change, so the default null never reaches the list box. Setting null
