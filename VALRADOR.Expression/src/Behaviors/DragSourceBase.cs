@@ -37,7 +37,7 @@ namespace VALRADOR.Expression.Behaviors
         /// </summary>
         public Object Value
         {
-            get { return (Object)GetValue(ValueProperty); }
+            get { return GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
         }
 

@@ -88,8 +88,8 @@ namespace VALRADOR.Expression.Behaviors
                         ItemsControl dragSource = (ItemsControl)source;
 
                         object data = e.Data.GetData(
-                            GetItemType((ItemsControl)AssociatedObject));
-                        int insertionIndex = GetInsertionIndex(e, (ItemsControl)AssociatedObject);
+                            GetItemType(itemsControl));
+                        int insertionIndex = GetInsertionIndex(e, itemsControl);
 
                         // A copy clones the item only when it implements ICloneable; otherwise the
                         // same instance is inserted again.
@@ -157,7 +157,7 @@ namespace VALRADOR.Expression.Behaviors
             }
             else
             {
-                System.Collections.IEnumerable col = (System.Collections.IEnumerable)itemsControl.ItemsSource;
+                System.Collections.IEnumerable col = itemsControl.ItemsSource;
 
                 Type type = col.GetType();
                 // The generic collection interface is looked up by name to learn the element type

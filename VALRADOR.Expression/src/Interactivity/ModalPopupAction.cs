@@ -81,7 +81,7 @@ namespace VALRADOR.Expression.Interactivity
             args.Interaction.Finished += onCloseRequested;
             // find the parent window for our associatedObject
             // a modal needs an owner
-            DependencyObject parent = this.AssociatedObject as DependencyObject;
+            DependencyObject parent = this.AssociatedObject;
             // Walks logical parents until a Window is found so the dialog gets an owner. With no
             // Window ancestor, the dialog is shown without one.
             while ( parent != null )
