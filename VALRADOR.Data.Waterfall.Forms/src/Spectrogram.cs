@@ -181,8 +181,7 @@ namespace VALRADOR.Data.Waterfall.Forms
 		{
 			Bitmap imageBuffer;
 			BlockCoordinate coordinate;
-			var blockSize = BlockSize;
-			imageBuffer = new Bitmap(blockSize.Width, BlockSize.Height, PixelFormat.Format32bppArgb);
+			imageBuffer = new Bitmap(BlockSize.Width, BlockSize.Height, PixelFormat.Format32bppArgb);
 			try {
 				//we want our thread to run indefinitely until it gets killed
 				while (runRequestThreads) {
@@ -234,7 +233,7 @@ namespace VALRADOR.Data.Waterfall.Forms
 			requestedBlocks.Clear();
 			workingBlocks.Clear();
 			blockRequest.Close();
-			blockRequest = new Semaphore(0, 100);
+			blockRequest = new Semaphore(0, MaxRequests);
 			// The scale is chosen before the threads restart, so every new block is built from it.
 			SelectBestDataScale();
 			//unpause requests
@@ -509,13 +508,11 @@ namespace VALRADOR.Data.Waterfall.Forms
 
 		public double ViewToFrequency(int x)
 		{
-			var width = Width;
 			// x is in view pixels, so viewBounds.X shifts it to a data pixel. Hz per pixel comes
 			// from the rounded-up Width, so it can be slightly below resolution: 0–1000 Hz over
 			// 334 pixels is 2.994 Hz.
-			var resolution = (StopFrequency - StartFrequency)/width;
-			var start = StartFrequency;
-			return (x + viewBounds.X)*resolution + start;
+			var hzPerPixel = (StopFrequency - StartFrequency)/Width;
+			return (x + viewBounds.X)*hzPerPixel + StartFrequency;
 		}
 
 		public int ViewFromFrequency(double f)
