@@ -40,12 +40,12 @@ namespace VALRADOR.Data.Waterfall.Forms
     /// </summary>
     public int[] Create32BppArgbByteTable(Func<byte,double> function)
     {
-      var access = new int[256];
-      for(int i = 0; i < access.Length; ++i)
+      var table = new int[256];
+      for(int i = 0; i < table.Length; ++i)
       {
-        access[i] = GetColor(function((byte) i)).ToArgb();
+        table[i] = GetColor(function((byte) i)).ToArgb();
       }
-      return access;
+      return table;
     }
 
     public Color GetColor(double value)
@@ -74,11 +74,11 @@ namespace VALRADOR.Data.Waterfall.Forms
       var upper = colors[i+1];
       // Fraction across the segment, e.g. -85 between -90 and -80 gives 0.5, halfway from blue to
       // lime.
-      var result = (value-lower.Value)/(upper.Value-lower.Value);
+      var fraction = (value-lower.Value)/(upper.Value-lower.Value);
 
-      var r = (byte)Math.Round(lower.Color.R + (upper.Color.R-lower.Color.R)*result);
-      var g = (byte)Math.Round(lower.Color.G + (upper.Color.G-lower.Color.G)*result);
-      var b = (byte)Math.Round(lower.Color.B + (upper.Color.B-lower.Color.B)*result);
+      var r = (byte)Math.Round(lower.Color.R + (upper.Color.R-lower.Color.R)*fraction);
+      var g = (byte)Math.Round(lower.Color.G + (upper.Color.G-lower.Color.G)*fraction);
+      var b = (byte)Math.Round(lower.Color.B + (upper.Color.B-lower.Color.B)*fraction);
 
       // Alpha is always opaque and stop colours' alpha is ignored.
       return Color.FromArgb(r,g,b);
