@@ -39,9 +39,9 @@ namespace VALRADOR.Data.Waterfall.Forms
 			for (var i = 0; i < capacity; i++) {
 				// With Spectrogram's 100 blocks of 500×500 at 4 bytes per pixel, this allocates
 				// about 100 MB up front.
-				var b = new Bitmap(imageWidth, imageHeight, format);
-				freeImageBuffers.AddLast(b);
-				allImageBuffers.AddLast(b);
+				var buffer = new Bitmap(imageWidth, imageHeight, format);
+				freeImageBuffers.AddLast(buffer);
+				allImageBuffers.AddLast(buffer);
 			}
 		}
 
@@ -84,22 +84,22 @@ namespace VALRADOR.Data.Waterfall.Forms
 			if (image == null) {
 				throw new ArgumentException();
 			}
-			Image b;
+			Image buffer;
 			// A block that is already cached is redrawn into its own bitmap instead of taking a
 			// free one.
 			if (imageCache.ContainsKey(coord)) {
-				b = imageCache[coord];
+				buffer = imageCache[coord];
 			}
 			else {
 				if (freeImageBuffers.Count <= 0) {
 					FreeSpace();
 				}
 
-				b = freeImageBuffers.Dequeue();
+				buffer = freeImageBuffers.Dequeue();
 			}
 
 			//draw the image to the image buffer
-			using (var g = Graphics.FromImage(b)) {
+			using (var g = Graphics.FromImage(buffer)) {
 				// Drawing copies the pixels, so the caller may reuse image afterwards. SourceCopy
 				// replaces the old block's pixels instead of blending over them.
 				g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
@@ -110,7 +110,7 @@ namespace VALRADOR.Data.Waterfall.Forms
 			timestamps[coord] = currentTimestamp++;
 
 			//Cache the image buffer
-			imageCache[coord] = b;
+			imageCache[coord] = buffer;
 		}
 
 		public void Clear()

@@ -279,16 +279,16 @@ namespace VALRADOR.Data.Waterfall.Forms
 				//get the blocks that we need. Block access to cache
 				lock (blockCache) {
 					foreach (var coord in intersectingBlocks) {
-						Image b;
+						Image blockImage;
 						//if any blocks we need are not cached, we need to request them
-						if (!blockCache.TryGetBlock(coord, out b)) {
+						if (!blockCache.TryGetBlock(coord, out blockImage)) {
 							newBlocks.AddLast(coord);
 							//put a placeholder image in its place - we will show the new
 							//image once the block has been rendered (see RenderBlockToView method)
-							b = placeholderImage;
+							blockImage = placeholderImage;
 						}
 						//render the block to the screen buffer
-						RenderBlockToView(b, coord, false);
+						RenderBlockToView(blockImage, coord, false);
 					}
 					//request the blocks that we don't have.
 					//We use Reverse because most recently requested should get rendered first
@@ -447,8 +447,8 @@ namespace VALRADOR.Data.Waterfall.Forms
 				lock (workingBlocks) {
 					// Except also removes duplicates from blocks. ToList finishes the lazy query
 					// before RequestBlock changes requestedBlocks, which the query reads.
-					foreach (var b in blocks.Except(requestedBlocks.Concat(workingBlocks)).ToList()) {
-						RequestBlock(b);
+					foreach (var block in blocks.Except(requestedBlocks.Concat(workingBlocks)).ToList()) {
+						RequestBlock(block);
 					}
 				}
 			}
