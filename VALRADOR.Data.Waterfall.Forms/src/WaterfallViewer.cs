@@ -206,7 +206,7 @@ namespace VALRADOR.Data.Waterfall.Forms
 
         private double startFrequency;      // The current starting frequency displayed.
         private double stopFrequency;       // The current ending frequency displayed.
-        private int trace;                  // The top line of the current spectrogram view.
+        private int startTrace;             // The top line of the current spectrogram view.
 
         private WaterfallDataSource waterfall;
 
@@ -365,13 +365,13 @@ namespace VALRADOR.Data.Waterfall.Forms
                     // The view is only panned when the new line falls outside it: above the top
                     // trace it pans up by the gap, below it pans down by the overshoot. Otherwise
                     // a repaint alone moves the cursor.
-                    if (selectedTraceIndex - trace < 0)
+                    if (selectedTraceIndex - startTrace < 0)
                     {
-                        Pan(0, selectedTraceIndex - trace);
+                        Pan(0, selectedTraceIndex - startTrace);
                     }
-                    else if (selectedTraceIndex >= trace + spectrogramBounds.Height)
+                    else if (selectedTraceIndex >= startTrace + spectrogramBounds.Height)
                     {
-                        Pan(0, selectedTraceIndex - (trace + spectrogramBounds.Height) + 1);
+                        Pan(0, selectedTraceIndex - (startTrace + spectrogramBounds.Height) + 1);
                     }
                     else
                     {
@@ -390,22 +390,22 @@ namespace VALRADOR.Data.Waterfall.Forms
         {
             get
             {
-                return trace;
+                return startTrace;
             }
 
             set
             {
-                trace = value;
+                startTrace = value;
 
-                if (trace < 0)
+                if (startTrace < 0)
                 {
-                    trace = 0;
+                    startTrace = 0;
                 }
 
                 // The top line is clamped to 0..Traces. This needs a waterfall to be set.
-                if (trace > waterfall.Traces)
+                if (startTrace > waterfall.Traces)
                 {
-                    trace = waterfall.Traces;
+                    startTrace = waterfall.Traces;
                 }
 
                 SetView();
@@ -526,7 +526,7 @@ namespace VALRADOR.Data.Waterfall.Forms
                 {
                     // The cursor is drawn as a 3-pixel-tall outline (one row above the trace to
                     // one row below), relative to the top visible trace.
-                    e.Graphics.DrawRectangle(Pens.Black, new Rectangle(spectrogramBounds.Left, selectedTraceIndex - trace - 1 + spectrogramBounds.Y, spectrogramBounds.Width - 1, 2));
+                    e.Graphics.DrawRectangle(Pens.Black, new Rectangle(spectrogramBounds.Left, selectedTraceIndex - startTrace - 1 + spectrogramBounds.Y, spectrogramBounds.Width - 1, 2));
                 }
             }
 
@@ -1058,7 +1058,7 @@ namespace VALRADOR.Data.Waterfall.Forms
             // Update stored Start/StopFrequency for the Pan operation.
             startFrequency = newView.X * spectrogram.Resolution + spectrogram.StartFrequency;
             stopFrequency = newView.Right * spectrogram.Resolution + spectrogram.StartFrequency;
-            trace = newView.Top;
+            startTrace = newView.Top;
 
             // Update our bounds in the spectrogram, and tell them to redraw.
             spectrogram.ChangeView(newView);
@@ -1109,7 +1109,7 @@ namespace VALRADOR.Data.Waterfall.Forms
             spectrogram.ChangeView
             (
                 (int)Math.Floor((startFrequency - spectrogram.StartFrequency) / spectrogram.Resolution),
-                trace,
+                startTrace,
                 spectrogramBounds.Width,
                 spectrogramBounds.Height
             );
