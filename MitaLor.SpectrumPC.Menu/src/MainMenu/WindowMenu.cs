@@ -45,30 +45,30 @@ namespace MitaLor.SpectrumPC.Menu.MainMenu
 			if (activeWindow == null)
 				return false;
 			// Anything that is not a DockingViewBase disables the command instead of throwing.
-			var w = activeWindow as DockingViewBase;
-			if (w == null)
+			var view = activeWindow as DockingViewBase;
+			if (view == null)
 				return false;
-			return w.Float.CanExecute ();
+			return view.Float.CanExecute ();
 		}
 		private static bool CanDock ()
 		{
 			if (activeWindow == null)
 				return false;
-			var w = activeWindow as DockingViewBase;
-			if (w == null)
+			var view = activeWindow as DockingViewBase;
+			if (view == null)
 				return false;
-			return w.Dock.CanExecute ();
+			return view.Dock.CanExecute ();
 		}
 		private static bool CanClose ()
 		{
 			if (activeWindow == null)
 				return false;
-			var w = activeWindow as DockingViewBase;
-			if (w == null)
+			var view = activeWindow as DockingViewBase;
+			if (view == null)
 				return false;
 			// A view not yet in a docking window cannot close; a null CanClose leaves it to the dock
 			// site, which allows it.
-			return w.DockingWindow != null && w.DockingWindow.CanClose != false;
+			return view.DockingWindow != null && view.DockingWindow.CanClose != false;
 		}
 
 		/// <summary>
