@@ -95,8 +95,8 @@ namespace MitaLor.SpectrumPC.Menu.MainMenu
 				if (args.Errors.Count () == 1)
 				{
 					var error = args.Errors.First ();
-					var MessageBoxText = string.Format ("There was a problem opening the file \"{0}\":\n\n{1}", Path.GetFileName (error.File), error.Error);
-					dialogs.ShowException (MessageBoxText, DialogImage.Error);
+					var messageBoxText = string.Format ("There was a problem opening the file \"{0}\":\n\n{1}", Path.GetFileName (error.File), error.Error);
+					dialogs.ShowException (messageBoxText, DialogImage.Error);
 				}
 				else
 				{
