@@ -82,15 +82,15 @@ namespace MitaLor.SpectrumPC.Sites.Services
             ((DelegateCommand)SaveSiteCommand).RaiseCanExecuteChanged();
         }
 
-        private bool CanCreate(string filepath)
+        private bool CanCreate(string projectFolder)
         {
             return !HasSite;
         }
-        private bool CanOpen(string s)
+        private bool CanOpen(string filename)
         {
             // Requires an existing file as well as no loaded site, so a null or empty parameter
             // keeps Open disabled.
-            return !HasSite && File.Exists(s);
+            return !HasSite && File.Exists(filename);
         }
         private bool CanClose()
         {
