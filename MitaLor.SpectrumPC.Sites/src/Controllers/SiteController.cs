@@ -114,13 +114,13 @@ namespace MitaLor.SpectrumPC.Sites.Controllers
             }
         }
 
-        private void OnSiteLoaded(Site s)
+        private void OnSiteLoaded(Site site)
         {
             CommandEnableChange();
             LoadViews();
         }
 
-        private void OnSiteClosed(Site s)
+        private void OnSiteClosed(Site site)
         {
             CommandEnableChange();
             RemoveViews();
