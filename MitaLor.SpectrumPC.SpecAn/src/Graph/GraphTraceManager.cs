@@ -70,17 +70,17 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
         {
             RemovePlots(trace);
 
-            var list = new List<TracePlot>();
+            var plots = new List<TracePlot>();
 
             if (trace.Trace != null)
             {
                 foreach (TraceSegment segment in trace.Trace.TraceSegments)
-                    list.Add(new TracePlot((TraceViewModel)trace, segment));
+                    plots.Add(new TracePlot((TraceViewModel)trace, segment));
             }
 
-            tracePlots[trace] = list;
+            tracePlots[trace] = plots;
 
-            foreach (var plot in list)
+            foreach (var plot in plots)
             {
                 Plots.Add(plot);
                 Graph.AddPlot(plot);
@@ -94,9 +94,9 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
         /// </summary>
         public List<TracePlot> GetPlots(ITraceViewModel trace)
         {
-            List<TracePlot> list;
-            tracePlots.TryGetValue(trace, out list);
-            return list;
+            List<TracePlot> plots;
+            tracePlots.TryGetValue(trace, out plots);
+            return plots;
         }
 
         void OnTracesCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -115,15 +115,15 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
 
         void OnTracePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            List<TracePlot> list = GetPlots((ITraceViewModel)sender);
+            List<TracePlot> plots = GetPlots((ITraceViewModel)sender);
 
-            if (list == null)
+            if (plots == null)
                 return;
 
             // Colour and selection are written into the vertices; visibility is read when drawing.
             if (e.PropertyName == "Color" || e.PropertyName == "Selected")
             {
-                foreach (var plot in list)
+                foreach (var plot in plots)
                     plot.ComputePointsNeeded = true;
             }
 
@@ -149,11 +149,11 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
 
         void RemovePlots(ITraceViewModel trace)
         {
-            List<TracePlot> list = GetPlots(trace);
+            List<TracePlot> plots = GetPlots(trace);
 
-            if (list != null)
+            if (plots != null)
             {
-                foreach (var plot in list)
+                foreach (var plot in plots)
                 {
                     Plots.Remove(plot);
                     Graph.RemovePlot(plot);
