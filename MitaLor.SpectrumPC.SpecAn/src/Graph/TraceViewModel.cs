@@ -133,12 +133,12 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
             // Converted to a WPF colour for the dialog, keeping the alpha.
             var mediaColor = System.Windows.Media.Color.FromArgb(Color.A, color.R, color.G, color.B);
             
-            var c = dialogService.ShowColorDialog(mediaColor);
+            var chosenColor = dialogService.ShowColorDialog(mediaColor);
 
             // A null result leaves the colour unchanged.
-            if (c != null)
+            if (chosenColor != null)
             {
-                Color = System.Drawing.Color.FromArgb(c.Value.A, c.Value.R, c.Value.G, c.Value.B);
+                Color = System.Drawing.Color.FromArgb(chosenColor.Value.A, chosenColor.Value.R, chosenColor.Value.G, chosenColor.Value.B);
             }
         }
 
