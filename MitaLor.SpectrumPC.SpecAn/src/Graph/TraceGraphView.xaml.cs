@@ -380,7 +380,7 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
                         // ConvertToXAxisFromGraphBounds expects coordinates relative to the plot
                         // area, hence the offset above. MouseMove uses the control-relative
                         // conversion instead.
-                        cursor.X = dxSurface.ConvertToXAxisFromGraphBounds((float)mouseDownPoint.X);
+                        cursor.X = dxSurface.ConvertToXAxisFromGraphBounds(mouseDownPoint.X);
                     }
                 }
 
