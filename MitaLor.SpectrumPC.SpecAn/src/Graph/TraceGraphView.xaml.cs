@@ -206,9 +206,9 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
                         dxSurface.BorderColor = Color.FromArgb(unchecked((int)0xFF000000));
                         dxSurface.GridCenterColor = Color.FromArgb(unchecked((int)0xFF404040));
 
-                        ArrowFormat arrowL = cursor.ArrowFormat;
-                        arrowL.Color = Color.FromArgb(unchecked((int)0xFF000000));
-                        cursor.ArrowFormat = arrowL;
+                        ArrowFormat lightArrow = cursor.ArrowFormat;
+                        lightArrow.Color = Color.FromArgb(unchecked((int)0xFF000000));
+                        cursor.ArrowFormat = lightArrow;
                         cursor.Color = Color.FromArgb(unchecked((int)0xFF000000));
                         break;
                 }
@@ -660,13 +660,13 @@ namespace MitaLor.SpectrumPC.SpecAn.Graph
             IntPtr hBitmap;
             using (CapturedFrame frame = dxSurface.CaptureFrame())
             {
-                using (Stream s = frame.GetStream())
+                using (Stream stream = frame.GetStream())
                 {
                     // GDI+ reads the image from its stream, so the stream stays open until the
                     // GDI bitmap has been made; the GDI+ bitmap is released right after.
-                    using (Bitmap cap = (Bitmap)System.Drawing.Image.FromStream(s))
+                    using (Bitmap bitmap = (Bitmap)System.Drawing.Image.FromStream(stream))
                     {
-                        hBitmap = cap.GetHbitmap();
+                        hBitmap = bitmap.GetHbitmap();
                     }
                 }
             }
