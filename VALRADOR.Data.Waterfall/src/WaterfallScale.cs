@@ -141,17 +141,17 @@ namespace VALRADOR.Data.Waterfall
             }
 
             // When files overlap in row range, the earliest added file wins.
-            var block = this.dataFiles.FirstOrDefault(
-                b => y >= b.BlockStartRow && y <= b.BlockEndRow);
+            var dataFile = this.dataFiles.FirstOrDefault(
+                file => y >= file.BlockStartRow && y <= file.BlockEndRow);
 
-            if (block == null)
+            if (dataFile == null)
             {
                 // Rows not covered by any added file surface as MissingBlockException;
                 // WaterfallRegionBuilder catches and skips these.
                 throw new MissingBlockException();
             }
 
-            block.GetBlock(buffer, x, y);
+            dataFile.GetBlock(buffer, x, y);
         }
 
         /// <summary>
