@@ -91,11 +91,11 @@ namespace VALRADOR.Data.Waterfall.OSCORII
 
           // Files that share resolution and block geometry form one scale. Groups come out in
           // order of first appearance, which sets the order of Resolutions.
-          foreach (var resolution in from x in dataFiles group x by new { x.DataResolution, x.BlockWidth, x.BlockHeight, x.BlockStride })
+          foreach (var scaleFiles in from x in dataFiles group x by new { x.DataResolution, x.BlockWidth, x.BlockHeight, x.BlockStride })
           {
-            var props = resolution.Key;
+            var props = scaleFiles.Key;
             var scale = new WaterfallScale(props.BlockWidth, props.BlockHeight, props.BlockStride, totalTraces, props.DataResolution);
-            foreach (DataBlockFile file in resolution)
+            foreach (DataBlockFile file in scaleFiles)
             {
               scale.AddDataFile(file);
             }
