@@ -316,12 +316,12 @@ namespace VALRADOR.Data.Waterfall.Forms
 			colorTable = ColorKey.Create32BppArgbByteTable(x => x * Waterfall.AmplitudeResolution + Waterfall.AmplitudeOffset);
 			for (var i = 0; i < NumberThreads; i++) {
 				// Background threads never keep the process alive on exit.
-				var t = new Thread(BlockRequestThread) {
+				var thread = new Thread(BlockRequestThread) {
 					Name = "Block Request Thread",
 					IsBackground = true
 				};
-				blockThreads.Add(t);
-				t.Start();
+				blockThreads.Add(thread);
+				thread.Start();
 			}
 		}
 
@@ -334,10 +334,10 @@ namespace VALRADOR.Data.Waterfall.Forms
 			using (var g = Graphics.FromImage(placeholderImage))
 			using (var brush = new SolidBrush(Color.Black))
 			using (var font = new Font("Arial", 12)) {
-				var p = g.MeasureString("Loading", font);
+				var textSize = g.MeasureString("Loading", font);
 				g.Clear(Color.Transparent);
 				// Centres the text. A 60×18 measurement is drawn at (220, 241) in a 500×500 block.
-				g.DrawString("Loading", font, brush, (placeholderImage.Width - p.Width)/2, (placeholderImage.Height - p.Height)/2);
+				g.DrawString("Loading", font, brush, (placeholderImage.Width - textSize.Width)/2, (placeholderImage.Height - textSize.Height)/2);
 			}
 		}
 
