@@ -877,23 +877,23 @@ namespace VALRADOR.Data.Waterfall.Forms
 
             // This converts the window Y into a trace index: remove the control offset, then add
             // the view's top trace.
-            int ty = y - spectrogramBounds.Y + spectrogram.ViewBounds.Y;
+            int traceIndex = y - spectrogramBounds.Y + spectrogram.ViewBounds.Y;
 
-            if (ty < spectrogram.ViewBounds.Y)
+            if (traceIndex < spectrogram.ViewBounds.Y)
             {
                 // If the mouse is too high (which would create the cursor line outside of our view area)
                 // push the cursor back to the first fully visible trace line.
-                ty = spectrogram.ViewBounds.Y;
+                traceIndex = spectrogram.ViewBounds.Y;
             }
-            else if (ty >= Math.Min(spectrogram.ViewBounds.Bottom, waterfall.Traces))
+            else if (traceIndex >= Math.Min(spectrogram.ViewBounds.Bottom, waterfall.Traces))
             {
                 // If the mouse is too low or the last trace is still visible but the last line is off,
                 // we push the cursor back down such that it is within the view area.
-                ty = Math.Min(spectrogram.ViewBounds.Bottom, waterfall.Traces) - 1;
+                traceIndex = Math.Min(spectrogram.ViewBounds.Bottom, waterfall.Traces) - 1;
             }
 
             // Update and redraw
-            SelectedTraceIndex = ty;
+            SelectedTraceIndex = traceIndex;
         }
 
         protected override void OnMouseWheel(MouseEventArgs e)
