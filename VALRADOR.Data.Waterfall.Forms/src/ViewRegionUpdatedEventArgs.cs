@@ -2,7 +2,7 @@ using System.Drawing;
 
 namespace VALRADOR.Data.Waterfall.Forms
 {
-    public delegate void ViewRegionUpdatedEventHandler(object o, ViewRegionUpdatedEventArgs args);
+    public delegate void ViewRegionUpdatedEventHandler(object sender, ViewRegionUpdatedEventArgs args);
 
     /// <summary>
     /// Carries the rectangle of the view that changed, so handlers can redraw only that area.

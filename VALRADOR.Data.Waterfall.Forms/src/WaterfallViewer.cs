@@ -923,7 +923,7 @@ namespace VALRADOR.Data.Waterfall.Forms
             }
         }
 
-        private void OnSpectrogramViewUpdated(object o, ViewRegionUpdatedEventArgs args)
+        private void OnSpectrogramViewUpdated(object sender, ViewRegionUpdatedEventArgs args)
         {
             // If we need to make this method invoking...
             if (InvokeRequired)
@@ -934,7 +934,7 @@ namespace VALRADOR.Data.Waterfall.Forms
                     new ViewRegionUpdatedEventHandler(OnSpectrogramViewUpdated),
                     new[]
                     {
-                        o,
+                        sender,
                         args
                     }
                 );
