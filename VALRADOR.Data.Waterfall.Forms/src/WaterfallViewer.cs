@@ -474,9 +474,9 @@ namespace VALRADOR.Data.Waterfall.Forms
         protected override void OnPaint(PaintEventArgs e)
         {
             // Paint our backdrop for good measure.
-            using (Brush b = new SolidBrush(BackColor))
+            using (Brush backgroundBrush = new SolidBrush(BackColor))
             {
-                e.Graphics.FillRectangle(b, e.ClipRectangle);
+                e.Graphics.FillRectangle(backgroundBrush, e.ClipRectangle);
             }
 
             // If we've got a Spectrogram to give us data, then let's get it to draw onto our canvas.
@@ -901,12 +901,12 @@ namespace VALRADOR.Data.Waterfall.Forms
             // Mouse wheels send delta control information, usually clicking by 120 at a time.
             // Not all mouse wheels are created equal, however, so we'll just infer the minimum
             // ping.
-            var abs = Math.Abs(e.Delta);
+            var absDelta = Math.Abs(e.Delta);
             // A zero delta is ignored so the divisor below never becomes zero. The 10000 start
             // value is replaced by the first real delta.
-            if (abs != 0 && abs < minMouseWheelObservedDelta)
+            if (absDelta != 0 && absDelta < minMouseWheelObservedDelta)
             {
-                minMouseWheelObservedDelta = abs;
+                minMouseWheelObservedDelta = absDelta;
             }
 
             // With a minimum delta (to determine clicking), we can resolve against a mouse wheel
@@ -944,9 +944,9 @@ namespace VALRADOR.Data.Waterfall.Forms
 
             // The region is in spectrogram coordinates and is shifted by the drawing area's origin
             // to get window coordinates.
-            var drawLocation = args.Region;
-            drawLocation.Offset(spectrogramBounds.Location);
-            Invalidate(drawLocation);
+            var drawRegion = args.Region;
+            drawRegion.Offset(spectrogramBounds.Location);
+            Invalidate(drawRegion);
 
             Update();
         }
