@@ -1048,13 +1048,13 @@ namespace VALRADOR.Windows.DirectX.Graph
             // 
             // Place the bar a little bit towards the front of the plot so that
             //  it always renders on the front of the other stuff in the scene
-            float arrowZAdvance = 0.10000001f;
-            float arrowZLocation = 0.2f + (arrowZAdvance / 2.0f);
+            float barZAdvance = 0.10000001f;
+            float barZLocation = 0.2f + (barZAdvance / 2.0f);
 
             Matrix mtxOrig = d3dDevice.GetTransform(TransformState.World) ;
             // The bar vertices are already in axis coordinates, so only the small z offset is
             // applied in front of the plot.
-            Matrix mtxTranslation = Matrix.Translation(0.0f , 0.0f, arrowZLocation);
+            Matrix mtxTranslation = Matrix.Translation(0.0f , 0.0f, barZLocation);
             Matrix mtxCombined = Matrix.Multiply(mtxTranslation , mtxOrig);
             d3dDevice.SetTransform(TransformState.World, mtxCombined);
 
