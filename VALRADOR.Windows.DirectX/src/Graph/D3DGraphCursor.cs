@@ -743,7 +743,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                             Color = (uint)arrowFmt.Color.ToArgb()
                         };
 
-                PositionColorVertex v8 = new PositionColorVertex
+                PositionColorVertex shaftLowerLeft = new PositionColorVertex
                 {
                     x = (float)(0 - r * arrowFmt.Thickness / 2.0),
                     y = (float)(0 + s * arrowFmt.halfWidth / 2.0),
@@ -751,7 +751,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                     Color = (uint)arrowFmt.Color.ToArgb()
                 };
 
-                PositionColorVertex v12 = new PositionColorVertex
+                PositionColorVertex shaftUpperRight = new PositionColorVertex
                 {
                     x = (float)(0 + r * arrowFmt.Thickness / 2.0),
                     y = (float)(0 + s * arrowFmt.Height),
@@ -759,7 +759,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                     Color = (uint)arrowFmt.Color.ToArgb()
                 };
 
-                PositionColorVertex v13 = new PositionColorVertex
+                PositionColorVertex shaftUpperLeft = new PositionColorVertex
                 {
                     x = (float)(0 - r * arrowFmt.Thickness / 2.0),
                     y = (float)(0 + s * arrowFmt.Height),
@@ -767,7 +767,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                     Color = (uint)arrowFmt.Color.ToArgb()
                 };
 
-                PositionColorVertex v17 = new PositionColorVertex
+                PositionColorVertex shaftLowerRight = new PositionColorVertex
                 {
                     x = (float)(0 + r * arrowFmt.Thickness / 2.0),
                     y = (float)(0 + s * arrowFmt.halfWidth / 2.0),
@@ -786,12 +786,12 @@ namespace VALRADOR.Windows.DirectX.Graph
                 verticesArrow[7] = v4;
                 verticesArrow[8] = verticesArrow[10] = v5;
 
-                // v8/v17 and v12/v13 are the shaft's lower and upper corners, offset by half the
-                // thickness on each side of the centre line.
-                verticesArrow[12] = verticesArrow[15] = v8;
-                verticesArrow[13] = v13;
-                verticesArrow[14] = verticesArrow[16] = v12;
-                verticesArrow[17] = v17;
+                // The shaft's lower and upper corners are offset by half the thickness on each
+                // side of the centre line.
+                verticesArrow[12] = verticesArrow[15] = shaftLowerLeft;
+                verticesArrow[13] = shaftUpperLeft;
+                verticesArrow[14] = verticesArrow[16] = shaftUpperRight;
+                verticesArrow[17] = shaftLowerRight;
 
                 this.UpdateArrowVertexBufferFromVertices(NUM_ARROW_VERTICES);
             }
