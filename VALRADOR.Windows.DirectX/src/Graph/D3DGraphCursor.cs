@@ -569,7 +569,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                 // If we're drawing the bar, we need to generate lines in the y dimension
                 if ((style & CursorStyle.Bar) == CursorStyle.Bar)
                 {
-                    double t = ySpan.Start ;
+                    double dashStart = ySpan.Start ;
 
                     // One dash per 10 pixels of plot height, capped at half the vertex array
                     // because each dash needs two vertices. For example, a 650-pixel-high plot
@@ -596,7 +596,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                         verticesLine[i << 1] = new PositionColorVertex
                         {
                             x = (float)X,
-                            y = (float)t,
+                            y = (float)dashStart,
                             z = 0.0f,
                             Color = (uint)Color.ToArgb()
                         };
@@ -604,12 +604,12 @@ namespace VALRADOR.Windows.DirectX.Graph
                         verticesLine[(i << 1) + 1] = new PositionColorVertex
                         {
                             x = (float)X,
-                            y = (float)(t + targetY),
+                            y = (float)(dashStart + targetY),
                             z = 0.0f,
                             Color = (uint)Color.ToArgb()
                         };
 
-                        t += scaleY;
+                        dashStart += scaleY;
                     }
 
                     //
@@ -626,7 +626,7 @@ namespace VALRADOR.Windows.DirectX.Graph
             {
                 if ((style & CursorStyle.Bar) == CursorStyle.Bar)
                 {
-                    double t = xSpan.Start;
+                    double dashStart = xSpan.Start;
                     // The dash count here comes from the span width in axis units, truncated to an
                     // int, not from pixels.
                     int barCt = (int)xSpan.Width / 10 ;
@@ -643,7 +643,7 @@ namespace VALRADOR.Windows.DirectX.Graph
                     {
                         verticesLine[i << 1] = new PositionColorVertex
                         {
-                            x = (float)t,
+                            x = (float)dashStart,
                             y = (float)Y,
                             z = 0.0f,
                             Color = (uint)Color.ToArgb()
@@ -651,13 +651,13 @@ namespace VALRADOR.Windows.DirectX.Graph
 
                         verticesLine[(i << 1) + 1] = new PositionColorVertex
                         {
-                            x = (float)(t+targetX),
+                            x = (float)(dashStart+targetX),
                             y = (float)Y,
                             z = 0.0f,
                             Color = (uint)Color.ToArgb()
                         };
 
-                        t += scaleX;
+                        dashStart += scaleX;
                     }
 
                     //
@@ -1235,12 +1235,12 @@ namespace VALRADOR.Windows.DirectX.Graph
                         (Span)graph.XSpan2.Clone() :
                         (Span)graph.XSpan.Clone();
 
-                    // s is axis units per pixel. For example, a span 10 wide over 500 pixels gives
-                    // 0.02, so a 50-pixel drag moves the cursor 1 unit from where it was grabbed.
-                    double s = xSpan.Width / graph.GraphBounds.Width;
+                    // For example, a span 10 wide over 500 pixels gives 0.02 units per pixel, so a
+                    // 50-pixel drag moves the cursor 1 unit from where it was grabbed.
+                    double unitsPerPixel = xSpan.Width / graph.GraphBounds.Width;
                     // This goes through the X setter, so dragging is clamped to the span and
                     // scrolls the view at its edges.
-                    this.X = mouseDownVal + (args.X - mouseDownPt.X) * s;
+                    this.X = mouseDownVal + (args.X - mouseDownPt.X) * unitsPerPixel;
                 }
             }
         }
@@ -1260,9 +1260,9 @@ namespace VALRADOR.Windows.DirectX.Graph
                     (Span)graph.XSpan2.Clone() :
                     (Span)graph.XSpan.Clone();
 
-                double s = xSpan.Width / graph.GraphBounds.Width;
+                double unitsPerPixel = xSpan.Width / graph.GraphBounds.Width;
                 // One key press moves the cursor by one pixel's worth of axis units.
-                this.X -= s;
+                this.X -= unitsPerPixel;
                 handled = true;
             }
             else if (key == Keys.Right)
@@ -1271,8 +1271,8 @@ namespace VALRADOR.Windows.DirectX.Graph
                     (Span)graph.XSpan2.Clone() :
                     (Span)graph.XSpan.Clone();
 
-                double s = xSpan.Width / graph.GraphBounds.Width;
-                this.X += s;
+                double unitsPerPixel = xSpan.Width / graph.GraphBounds.Width;
+                this.X += unitsPerPixel;
                 handled = true;
             }
 
@@ -1297,16 +1297,16 @@ namespace VALRADOR.Windows.DirectX.Graph
                     (Span)graph.XSpan2.Clone() :
                     (Span)graph.XSpan.Clone();
 
-                double s = xSpan.Width / graph.GraphBounds.Width;
+                double unitsPerPixel = xSpan.Width / graph.GraphBounds.Width;
 
                 // Step cursor over 3 pixels if the key is repeating, otherwise move 1 pixel
                 if (keyRepeating)
                 {
-                    this.X -= s * 3;
+                    this.X -= unitsPerPixel * 3;
                 }
                 else
                 {
-                    this.X -= s;
+                    this.X -= unitsPerPixel;
                     keyRepeating = true;
                 }
 
@@ -1318,16 +1318,16 @@ namespace VALRADOR.Windows.DirectX.Graph
                     (Span)graph.XSpan2.Clone() :
                     (Span)graph.XSpan.Clone();
 
-                double s = xSpan.Width / graph.GraphBounds.Width;
+                double unitsPerPixel = xSpan.Width / graph.GraphBounds.Width;
 
                 // Step cursor over 3 pixels if the key is repeating, otherwise move 1 pixel
                 if (keyRepeating)
                 {
-                    this.X += s * 3;
+                    this.X += unitsPerPixel * 3;
                 }
                 else
                 {
-                    this.X += s;
+                    this.X += unitsPerPixel;
                     keyRepeating = true;
                 }
                 
@@ -1408,17 +1408,17 @@ namespace VALRADOR.Windows.DirectX.Graph
                 int xIndex = (int)(graph.ConvertFromXAxisToGraphBounds((float)X));
 
                 // Pre-set a default "current" data value
-                double v = Y;
+                double yVal = Y;
 
                 // Try to read the function's peak value over this position's extent
                 try
                 {
-                    v = selectedFunction.PeakYOverRange(graph.ConvertToXAxisFromGraphBounds(xIndex), graph.ConvertToXAxisFromGraphBounds(xIndex + 1));
-                    if(double.IsNaN(v))
+                    yVal = selectedFunction.PeakYOverRange(graph.ConvertToXAxisFromGraphBounds(xIndex), graph.ConvertToXAxisFromGraphBounds(xIndex + 1));
+                    if(double.IsNaN(yVal))
                     {
                         // Y is the fallback value whenever the function has no number at this
                         // position.
-                        v = Y;
+                        yVal = Y;
                     }
                 }
                 catch (Exception)
@@ -1429,13 +1429,13 @@ namespace VALRADOR.Windows.DirectX.Graph
                 // If we're supposed to show the arrow render it now.
                 if ((style & CursorStyle.Arrow) == CursorStyle.Arrow)
                 {
-                    RenderArrow(d3dDevice, v);
+                    RenderArrow(d3dDevice, yVal);
                 }
 
                 // If we're supposed to show the cursor's text, render it now.
                 if ((style & CursorStyle.Text) == CursorStyle.Text)
                 {
-                    RenderText(X,v);
+                    RenderText(X,yVal);
                 }
             }
         }
