@@ -609,7 +609,7 @@ namespace VALRADOR.Windows.DirectX {
         private void runDirect3DRenderLoop() {
             // Read once when the loop starts, so a changed MaxFPS applies from the next
             // StartRenderLoop. At 30 FPS the budget is 1000 / 30 = 33 ms.
-            int waitTimeMs = 1000 / maxFPS;
+            int frameBudgetMs = 1000 / maxFPS;
 
             while(renderLoopRunning && renderThread == Thread.CurrentThread) {
                 try {
@@ -627,7 +627,7 @@ namespace VALRADOR.Windows.DirectX {
                     // 10 ms spent gives 23 ms. A frame that overran gets no wait.
                     int waitInterval = 1000;
                     if(Animate && allowAnimation) {
-                        waitInterval = (int)(waitTimeMs - sw.ElapsedMilliseconds);
+                        waitInterval = (int)(frameBudgetMs - sw.ElapsedMilliseconds);
                     }
                     if(waitInterval > 0) {
                         try {
