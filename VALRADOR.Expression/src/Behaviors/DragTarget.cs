@@ -85,7 +85,6 @@ namespace VALRADOR.Expression.Behaviors
                     if (source is ItemsControl)
                     {
                         ItemsControl itemsControl = (ItemsControl)AssociatedObject;
-                        ItemsControl dragSource = (ItemsControl)source;
 
                         object data = e.Data.GetData(
                             GetItemType(itemsControl));
