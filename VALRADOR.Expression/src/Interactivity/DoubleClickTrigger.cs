@@ -16,7 +16,7 @@ namespace VALRADOR.Expression.Interactivity
         /// </summary>
         /// <param name="sender">The object that is invoking this method.</param>
         /// <param name="mouseEventArgs">The arguments associated with the event.</param>
-        private void HandlePreviewMouseLeftButtonDown( object sender, MouseButtonEventArgs mouseEventArgs )
+        private void HandlePreviewMouseDown( object sender, MouseButtonEventArgs mouseEventArgs )
         {
             // PreviewMouseDown fires for every button, so the second press of a double click with
             // any button invokes the actions. The third press of a triple click has a count of 3
@@ -35,7 +35,7 @@ namespace VALRADOR.Expression.Interactivity
             // ensure that any base methodology is observed
             base.OnAttached();
             // specify the new method to be invoked when the preview event occurs.
-            this.AssociatedObject.PreviewMouseDown += new MouseButtonEventHandler( HandlePreviewMouseLeftButtonDown );
+            this.AssociatedObject.PreviewMouseDown += new MouseButtonEventHandler( HandlePreviewMouseDown );
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace VALRADOR.Expression.Interactivity
             // remove the attached method
             base.OnDetaching();
             // stop listening for the preview event
-            this.AssociatedObject.PreviewMouseDown -= new MouseButtonEventHandler( HandlePreviewMouseLeftButtonDown );
+            this.AssociatedObject.PreviewMouseDown -= new MouseButtonEventHandler( HandlePreviewMouseDown );
         }
     }
 }
