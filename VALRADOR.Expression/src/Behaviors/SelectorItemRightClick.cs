@@ -32,10 +32,10 @@ namespace VALRADOR.Expression.Behaviors
 
         void AssociatedObject_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
-            var item = this.AssociatedObject.InputHitTest(e.GetPosition(sender as IInputElement));
+            var hit = this.AssociatedObject.InputHitTest(e.GetPosition(sender as IInputElement));
             // As DragSource does, the hit element is mapped to its item container; a click on
             // empty space has none.
-            var container = this.AssociatedObject.ContainerFromElement(item as DependencyObject);
+            var container = this.AssociatedObject.ContainerFromElement(hit as DependencyObject);
             if (this.Command != null && container != null)
             {
                 this.Command.Execute(this.AssociatedObject.ItemContainerGenerator.ItemFromContainer(container));
