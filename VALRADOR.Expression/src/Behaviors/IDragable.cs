@@ -8,7 +8,7 @@ namespace VALRADOR.Expression.Behaviors
     public interface IDragable
     {
         Type DataType { get; }
-        void Remove(object i);
+        void Remove(object item);
         bool AllowDrag { get; }
     }
 }
