@@ -325,12 +325,12 @@ namespace MitaLor.SpectrumPC.Waterfall.Controls
         }
 
         private static void InterpolateVertex(PositionColorVertex lastVertex, PositionColorVertex vertex,
-            GradientKeyValue[] sortedKeys, int i, List<PositionColorVertex> vertices)
+            GradientKeyValue[] sortedKeys, int keyIndex, List<PositionColorVertex> vertices)
         {
             // Interpolate
             float slope = (lastVertex.x - vertex.x) / (lastVertex.y - vertex.y);
             float intercept = vertex.x - slope * vertex.y;
-            GradientKeyValue key = sortedKeys[i];
+            GradientKeyValue key = sortedKeys[keyIndex];
             
             PositionColorVertex interpolatedVertex = new PositionColorVertex
             {
